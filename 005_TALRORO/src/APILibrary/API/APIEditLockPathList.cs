@@ -1,0 +1,128 @@
+namespace TALRORO.APILibrary.API
+{
+    using TALRORO.Common.Util;
+    using TALRORO.WindowsPhoneDataEntities.MOD;
+    using System;
+
+    public class APIEditLockPathList : APIBase<LockItemInfo>
+    {
+        private string Action;
+
+        private string ObjPath;
+
+        private string LockType;
+
+        private string LockScope;
+
+        private string Share;
+
+        private string Permission;
+
+        private int _timeoutInSec;
+
+        public APIEditLockPathList(string action, string objPath, string lockType, string lockScope, int timeoutInSec, string share, string permission)
+        {
+            this.Action = action;
+            this.ObjPath = objPath;
+            this.LockType = lockType;
+            this.LockScope = lockScope;
+            this.Share = share;
+            this.Permission = permission;
+            this._timeoutInSec = timeoutInSec;
+        }
+
+        public override void SendRequestToServer()
+        {
+            string baseUrlWithSessionID = this.GetBaseUrlWithSessionID(APIURLsPool.API_LockUnlockFile, false);
+            string str = string.Format("action={0}&objPath={1}&lockType={2}&lockScope={3}&share={4}&perm={5}&timeoutInSec={6}", new object[] { Uri.EscapeDataString(this.Action), Uri.EscapeDataString(this.ObjPath), Uri.EscapeDataString(this.LockType), Uri.EscapeDataString(this.LockScope), Uri.EscapeDataString(this.Share), Uri.EscapeDataString(this.Permission), this._timeoutInSec.ToString() });
+            base.BeginSendRequest(baseUrlWithSessionID, str, null, null, null, "");
+        }
+
+        protected override void EndRequestToServer(FuncResult<bool> fRet)
+        {
+            FuncResult<LockItemInfo> result = new FuncResult<LockItemInfo>();
+            if (fRet.Result)
+            {
+                string str = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                {
+                    result.status = int.Parse(str);
+                    fRet.status = int.Parse(str);
+                    if (str != "0")
+                    {
+                        result.Result = false;
+                        string res = "";
+                        this.mapResults.TryGetValue("RETURN_STATUSDESCR", out res);
+                        if (str == "1")
+                        {
+                            result.Description = DictUtil.GetResource("API.NotLogOn");
+                        }
+                        else if (str == "21")
+                        {
+                            result.Description = res;
+                        }
+                        else if (str == "25")
+                        {
+                            result.Description = res;
+                        }
+                        else if (str == "26")
+                        {
+                            result.Description = res;
+                        }
+                        else if (str == "27")
+                        {
+                            result.Description = res;
+                        }
+                        else if (str == "28")
+                        {
+                            result.Description = res;
+                        }
+                        else if (str == "29")
+                        {
+                            result.Description = res;
+                        }
+                        else if (str == "30")
+                        {
+                            result.Description = res;
+                        }
+                        else if (str == "31")
+                        {
+                            result.Description = res;
+                        }
+                    }
+                    else
+                    {
+                        result.Result = true;
+                    }
+                    LockItemInfo info1 = new LockItemInfo();
+                    info1.ObjName = this.mapResults["RETURN_OBJNAME"];
+                    info1.ObjPath = this.mapResults["RETURN_OBJPATH"];
+                    info1.ObjOwner = this.mapResults["RETURN_OBJOWNER"];
+                    info1.ObjLockTime = StringUtil.StrToDate(this.mapResults["RETURN_OBJLOCKTIME"]).ToLocalTime();
+                    info1.ObjExpirationTime = StringUtil.StrToDate(this.mapResults["RETURN_OBJEXPIREATIONTIME"]).ToLocalTime();
+                    info1.ObjType = this.mapResults["RETURN_OBJTYPE"];
+                    info1.ObjLockedBy = this.mapResults["RETURN_OBJLOCKEDBY"];
+                    info1.ObjOwnerName = this.mapResults["RETURN_OBJOWNERNAME"];
+                    info1.ObjLockType = this.mapResults["RETURN_OBJLOCKTYPE"];
+                    info1.ObjLockScope = this.mapResults["RETURN_OBJLOCKSCROPE"];
+                    info1.LockToken = this.mapResults["RETURN_OBJLOCKTOKEN"];
+                    result.ObjValue = info1;
+                }
+                else
+                {
+                    result.Result = false;
+                    result.Description = DictUtil.GetResource("API.Error");
+                }
+            }
+            else
+            {
+                result.Description = fRet.Description;
+                result.Result = false;
+            }
+            if (this.ActionCallback != null)
+            {
+                this.ActionCallback.Invoke(result);
+            }
+        }
+    }
+}

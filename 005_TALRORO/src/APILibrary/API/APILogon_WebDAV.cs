@@ -1,0 +1,105 @@
+namespace TALRORO.APILibrary.API
+{
+    using TALRORO.Common;
+    using TALRORO.Common.Util;
+    using TALRORO.WindowsPhoneDataEntities.MOD;
+
+    public class APILogon_WebDAV : APIBase<Customers>
+    {
+        private string mUsername;
+        private string mPassword;
+        private string mMac;
+        private bool mIsencrypted;
+        private bool mIsAutoLogOn = false ;
+
+        public APILogon_WebDAV(string username, string password, string mac, bool isEncrypted,bool isAutoLogOn=false)
+        {
+            this.mUsername = username;
+            this.mPassword = password;
+            this.mMac = mac;
+            this.mIsencrypted = isEncrypted;
+            this.mIsAutoLogOn = isAutoLogOn;
+        }
+
+        public override void SendRequestToServer()
+        {
+            string urlData = base.GetBaseUrl(APIURLsPool.API_Logon, true);
+            string strParams = string.Format("username={0}&password={1}&DeviceID={2}", UriUtil.EscapeDataString(new object[] { this.mUsername, this.mPassword, this.mMac }));
+            string relogonStr = "";
+            if (this.mIsAutoLogOn == true)
+                relogonStr = "&relogon=true";
+
+            base.BeginSendRequest(urlData, strParams+ relogonStr, null, null, null, null);
+        }
+
+        protected override void EndRequestToServer(FuncResult<bool> fRet)
+        {
+            FuncResult<Customers> fres = new FuncResult<Customers>();
+            if (fRet.Result)
+            {
+                string str = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                {
+                    fres.status = int.Parse(str);
+                    if (str != "0")
+                    {
+                        string str2 = "";
+                        this.mapResults.TryGetValue("RETURN_STATUSDESCR", out str2);
+                        fres.Result = false;
+                        if (str == "21")
+                        {
+                            fres.Description = DictUtil.GetResource("API.NotActivated");
+                        }
+                        else if (!string.IsNullOrEmpty(str2))
+                        {
+                            fres.Description = str2;
+                        }
+                        else
+                        {
+                            fres.Description = DictUtil.GetResource("API.LogonFailed");
+                        }
+                    }
+                    else
+                    {
+                        this.GetValueFromServer(fres);
+                    }
+                }
+                else
+                {
+                    fres.Result = false;
+                    fres.Description = DictUtil.GetResource("API.ServerUnknowError");
+                }
+            }
+            else
+            {
+                fres.Result = false;
+                fres.Description = DictUtil.GetResource("API.Network.Error");
+            }
+            if (base.ActionCallback != null)
+            {
+                base.ActionCallback(fres);
+            }
+        }
+
+        protected override void GetValueFromServer(FuncResult<Customers> fres)
+        {
+            base.GetValueFromServer(fres);
+            string str = (string)this.mapResults["RETURN_SESSIONID"];
+            string sParentID = (string)this.mapResults["RETURN_PARENTID"];
+            string str2 = (string)this.mapResults["RETURN_CUSTOMERID"];
+            string str3 = (string)this.mapResults["RETURN_USERTYPE"];
+            string str4 = (string)this.mapResults["RETURN_STATUSDESCR"];
+            Customers customers = new Customers();
+            customers.CustomerID = StringUtil.StrToLong(str2, 0L);
+            customers.ParentID = StringUtil.StrToLong(sParentID, 0L);
+            customers.Username = (string)this.mapResults["RETURN_USERNAME"];
+            customers.Password = this.mPassword;
+            customers.UserType = str3;
+            customers.SesID = str;
+            WellaNoSystem.Instance.Customer = customers;
+            WellaNoSystem.Instance.SessionID = str;
+            fres.ObjValue = customers;
+        }
+
+    }
+}

@@ -10,7 +10,6 @@
 using TALRORO.ADAgent.Resource;
 using TALRORO.ADAgentLibrary;
 using TALRORO.APILibrary.API;
-using TALRORO.Common.Entities;
 using TALRORO.Common.Util;
 using TALRORO.WindowsPhoneDataEntities.MOD;
 using Microsoft.Win32;

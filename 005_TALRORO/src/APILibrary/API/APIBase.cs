@@ -14,10 +14,11 @@ using TALRORO.Common.Util;
 using TALRORO.Common;
 using DG = TALRORO.WindowsPhoneDataEntities.MOD;
 using TALRORO.WindowsPhoneDataEntities.MOD;
-using MOD = TALRORO.WindowsPhoneDataEntities.MOD;
 
 namespace TALRORO.APILibrary.API
 {
+    using MOD = TALRORO.WindowsPhoneDataEntities.MOD;
+
     public abstract class APIBase<T>
     {
         private enum ServersResponseType
@@ -147,9 +148,9 @@ namespace TALRORO.APILibrary.API
             return url;
         }
 
-        public string GetBaseUrlWithSessionID(string appURL, bool isSecurity)
+        public string GetBaseUrlWithSessionID(string appURL, bool isSecurity = false, string appendix = "")
         {
-            return GetAPIURL(appURL, isSecurity, true);
+            return GetAPIURL(appURL, isSecurity, true) + appendix;
         }
 
         String requestUrl = string.Empty;
@@ -171,9 +172,9 @@ namespace TALRORO.APILibrary.API
             return url;
         }
 
-        public string GetUrlWithSessionID(string appURL, bool isSecurity)
+        public string GetUrlWithSessionID(string appURL, bool isSecurity, string appendix = "")
         {
-            return GetPubAPIURL(appURL, isSecurity, true);
+            return GetPubAPIURL(appURL, isSecurity, true) + appendix;
         }
 
         private void EndRequest(FuncResult<bool> fRet)
@@ -738,13 +739,13 @@ namespace TALRORO.APILibrary.API
             fres.Result = true;
         }
 
-        protected MOD.FuncResult<bool> BeginSendRequest(String url, String _postData, List<MOD.UploadFileInfo> _files, Stream _outputFileStream, Action<MOD.ProgressInfo> _funcProgress, String userAgent = "")
+        protected MOD.FuncResult<bool> BeginSendRequest(String url, String _postData = "", List<MOD.UploadFileInfo> _files = null, Stream _outputFileStream = null, Action<MOD.ProgressInfo> _funcProgress = null, String userAgent = "")
         {
             System.Threading.ThreadPool.QueueUserWorkItem((obj) => { BeginSendRequestSync(url, _postData, _files, _outputFileStream, _funcProgress, userAgent); });
             return null;
         }
 
-        protected MOD.FuncResult<bool> BeginSendRequestSync(String url, String _postData, List<MOD.UploadFileInfo> _files, Stream _outputFileStream, Action<MOD.ProgressInfo> _funcProgress, String userAgent = "")
+        protected MOD.FuncResult<bool> BeginSendRequestSync(String url, String _postData = "", List<MOD.UploadFileInfo> _files = null, Stream _outputFileStream = null, Action<MOD.ProgressInfo> _funcProgress = null, String userAgent = "")
         {
             this.files = _files;
             this.outputFileStream = _outputFileStream;

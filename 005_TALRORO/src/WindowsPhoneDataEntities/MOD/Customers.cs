@@ -1,6 +1,5 @@
 using TALRORO.Common;
 using System;
-using TALRORO.WindowsPhoneDataEntities.SystemUtils;
 
 
 

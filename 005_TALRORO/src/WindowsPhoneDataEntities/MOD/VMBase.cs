@@ -1,16 +1,15 @@
 /*
  * Provides a view-model base that runs LoadData on a thread-pool thread and exposes a loaded flag,
- * a cancel flag, and Loaded and Saved events. Refresh queues LoadData; the base LoadData sets the
- * flag and then raises Loaded. SaveData raises Saved. Both events are stored in delegate fields
+ * a cancel flag, and Loaded and Saved events. Refresh queues LoadData; LoadData runs the subclass's
+ * DoLoadData, then sets the flag and raises Loaded. SaveData raises Saved. Both events are stored in delegate fields
  * that are updated without locks, so handlers can be added or removed from any thread.
  */
-using TALRORO.WindowsPhoneDataEntities.MOD;
 using TALRORO.Common.Util;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 
-namespace TALRORO.ADAgent.ViewModels
+namespace TALRORO.WindowsPhoneDataEntities.MOD
 {
     internal interface IDataView
     {
@@ -111,6 +110,22 @@ namespace TALRORO.ADAgent.ViewModels
         /// 后台数据加载  
         /// </summary>  
         public virtual void LoadData()
+        {
+            DoBeforeLoadData();
+            DoLoadData();
+            DoAfterLoadData();
+        }
+
+        protected virtual void DoLoadData()
+        {
+        }
+
+        protected void DoBeforeLoadData()
+        {
+            isLoaded = false;
+        }
+
+        protected void DoAfterLoadData()
         {
             // The flag is set before Loaded is raised, so handlers already see IsLoaded as true.
             isLoaded = true;

@@ -26,12 +26,13 @@ namespace TALRORO.Common.ActiveDirectory
             this.domainServer = server;
             this.username = user;
             this.password = password;
-            using (DirectoryEntry rootDSE = NewEntry("RootDSE"))
+            // Without a DN, ADSI binds to the domain's root object and plain LDAP to the root DSE:
+            // the domain's DN is read from whichever it is.
+            using (DirectoryEntry serverEntry = NewEntry(""))
             {
-                baseDN = rootDSE.Properties["defaultNamingContext"].Value.ToString();
+                baseDN = (serverEntry.Properties["distinguishedName"].Value ?? serverEntry.Properties["defaultNamingContext"].Value).ToString();
             }
             objADAM = NewEntry(baseDN);
-            objADAM.RefreshCache();
         }
 
         /// <summary>
@@ -120,7 +121,7 @@ namespace TALRORO.Common.ActiveDirectory
 
         private DirectoryEntry NewEntry(string dn)
         {
-            return new DirectoryEntry("LDAP://" + domainServer + "/" + dn, username, password);
+            return new DirectoryEntry("LDAP://" + domainServer + (dn == "" ? "" : "/" + dn), username, password);
         }
     }
 }

@@ -5,11 +5,12 @@
  *   account kept in memory, whose administrator (user type G) it is started with;
  * - the PersistentConnection at /PersistentConn/ADIdentity: each line typed on standard input is
  *   sent to every connected agent, and each message an agent sends is printed on standard output.
- *   Lines that start with '#' on standard output are the stand-in's own notes.
+ *   Lines that start with '#' on standard output are the stand-in's own notes. It runs until killed.
  *
  * Start: mono CloudService.exe http://127.0.0.1:8090 ADMIN_NAME ADMIN_PASSWORD
  */
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNet.SignalR;
 using Microsoft.Owin.Hosting;
@@ -45,6 +46,7 @@ namespace CloudService
                         agents.Broadcast(line).Wait();
                     }
                 }
+                Thread.Sleep(Timeout.Infinite);
             }
         }
 

@@ -27,7 +27,7 @@ namespace Tests
             Assert.True(APIUtil.Instance.APILogonSync(CloudFixture.Admin, CloudFixture.AdminPassword).Result);
         }
 
-        public static void WriteSettings(string status, bool autoCreate, bool autoChangePassword)
+        internal static void WriteSettings(string status, bool autoCreate, bool autoChangePassword)
         {
             ConfigHelper config = ConfigHelper.Instance;
             config.SetValue("ConfigHelper_TALROROGroupUserName", CloudFixture.Admin);

@@ -346,6 +346,22 @@ namespace TALRORO.ADAgentLibrary
         #endregion
 
         #region 控件通用方法
+        /// <summary>
+        /// Shows the message over the window's content until HideProgress.
+        /// </summary>
+        public void ShowProgress(string message)
+        {
+            ((TextBlock)this.Template.FindName("txtProgress", this)).Text = message;
+            ((FrameworkElement)this.Template.FindName("borderProgress", this)).Visibility = Visibility.Visible;
+            this.Cursor = Cursors.Wait;
+        }
+
+        public void HideProgress()
+        {
+            ((FrameworkElement)this.Template.FindName("borderProgress", this)).Visibility = Visibility.Collapsed;
+            this.Cursor = null;
+        }
+
 
         /// <summary>
         /// 最小化

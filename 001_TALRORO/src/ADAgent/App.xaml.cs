@@ -71,7 +71,7 @@ namespace TALRORO.ADAgent
 				}
 				else
 				{
-					StartupUri = new Uri("/Windows/Logon.xaml", UriKind.Relative);
+					StartupUri = new Uri("/Logon.xaml", UriKind.Relative);
 				}
 			}
 			catch (Exception ex)

@@ -53,9 +53,9 @@ namespace TALRORO.ADAgent
 
 				WinUtil.SaveWinSettings(this);
 
-				if (!string.IsNullOrEmpty(this.txtUsername.Text) && !string.IsNullOrEmpty(this.txtPassword.Password))
+				if (!islogoff && !string.IsNullOrEmpty(this.txtUsername.Text) && !string.IsNullOrEmpty(this.txtPassword.Password))
 				{
-					// When both saved values are present, sign-in starts without a click; the null
+					// When both saved values are present and this is no log-off, sign-in starts without a click; the null
 					// sender and args are fine because the handler never reads them.
 					this.btnLogon_Click(null, null);
 				}

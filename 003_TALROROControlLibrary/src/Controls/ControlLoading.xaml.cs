@@ -116,6 +116,14 @@ namespace TALRORO.ControlLibrary.Controls
             isLoading = false;
         }
 
+        /// <summary>
+        /// Shows how far an operation on several users has come, as "Importing alice (2/5)".
+        /// </summary>
+        public void SetMessage(string state, string name, int succeedCount, int totalCount)
+        {
+            txtMessage.Text = string.Format("{0} {1} ({2}/{3})", state, name, succeedCount, totalCount);
+        }
+
         private void timer_Tick(object sender, EventArgs e)
         {
             if (rotater != null)

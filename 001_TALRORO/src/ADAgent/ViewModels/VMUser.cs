@@ -302,7 +302,7 @@ namespace TALRORO.ADAgent.ViewModels
                         // exception. The counts are the running totals at that point.
                         if (Apicomplete != null)
                         {
-                            TALRORO.Common.Enums.ADActionType action = password == "" ? Common.Enums.ADActionType.CreateUser : Common.Enums.ADActionType.CreateUserWithSSO;
+                            TALRORO.Common.Enums.ADActionType action = password == "" ? Common.Enums.ADActionType.Import : Common.Enums.ADActionType.ImportWithNoSSO;
                             ResultInfo resultInfo = new ResultInfo();
                             resultInfo.TotalCount = totalCount;
                             resultInfo.SucceedCount = succeedCount;
@@ -333,7 +333,7 @@ namespace TALRORO.ADAgent.ViewModels
 
                 if (complete != null)
                 {
-                    TALRORO.Common.Enums.ADActionType action = password == "" ? Common.Enums.ADActionType.CreateUser : Common.Enums.ADActionType.CreateUserWithSSO;
+                    TALRORO.Common.Enums.ADActionType action = password == "" ? Common.Enums.ADActionType.Import : Common.Enums.ADActionType.ImportWithNoSSO;
                     ResultInfo resultInfo = new ResultInfo();
                     resultInfo.TotalCount = totalCount;
                     resultInfo.SucceedCount = succeedCount;
@@ -420,7 +420,7 @@ namespace TALRORO.ADAgent.ViewModels
                             resultInfo.TotalCount = totalCount;
                             resultInfo.SucceedCount = succeedCount;
                             resultInfo.Description = strDescription;
-                            resultInfo.Action = TALRORO.Common.Enums.ADActionType.AssignStorage;
+                            resultInfo.Action = TALRORO.Common.Enums.ADActionType.Edit;
                             // The per-user Result is issuccess, taken from the edit call.
                             resultInfo.Result = issuccess;
                             if (string.IsNullOrEmpty(user.FirstName) || string.IsNullOrEmpty(user.LastName))
@@ -446,7 +446,7 @@ namespace TALRORO.ADAgent.ViewModels
                     resultInfo.TotalCount = totalCount;
                     resultInfo.SucceedCount = succeedCount;
                     resultInfo.Description = strDescription;
-                    resultInfo.Action = TALRORO.Common.Enums.ADActionType.AssignStorage;
+                    resultInfo.Action = TALRORO.Common.Enums.ADActionType.Edit;
                     resultInfo.Result = totalCount == succeedCount;
                     complete(resultInfo);
                 }
@@ -599,7 +599,7 @@ namespace TALRORO.ADAgent.ViewModels
                         // finally.
                         if (Api_Complete != null)
                         {
-                            TALRORO.Common.Enums.ADActionType action = Common.Enums.ADActionType.DeleteUser;
+                            TALRORO.Common.Enums.ADActionType action = Common.Enums.ADActionType.Delete;
                             ResultInfo resultInfo = new ResultInfo();
                             resultInfo.TotalCount = totalCount;
                             resultInfo.SucceedCount = succeedCount;
@@ -627,7 +627,7 @@ namespace TALRORO.ADAgent.ViewModels
                 // empty.
                 if (complete != null)
                 {
-                    TALRORO.Common.Enums.ADActionType action = Common.Enums.ADActionType.DeleteUser;
+                    TALRORO.Common.Enums.ADActionType action = Common.Enums.ADActionType.Delete;
                     ResultInfo resultInfo = new ResultInfo();
                     resultInfo.TotalCount = totalCount;
                     resultInfo.SucceedCount = succeedCount;

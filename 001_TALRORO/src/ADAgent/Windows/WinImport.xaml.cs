@@ -26,7 +26,7 @@ namespace TALRORO.ADAgent.Windows
     /// <summary>
     /// WinImport.xaml 的交互逻辑
     /// </summary>
-    public partial class WinImport : CustWindowBase
+    public partial class WinImport : TALRORO.ADAgentLibrary.CustWindowBase
     {
         /// <summary>
         /// Settings view model used as the data context of the form root.

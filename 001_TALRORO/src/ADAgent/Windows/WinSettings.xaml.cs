@@ -28,7 +28,7 @@ namespace TALRORO.ADAgent.Windows
     /// <summary>
     /// Interaction logic for WinSettings.xaml
     /// </summary>
-    public partial class WinSettings : CustWindowBase
+    public partial class WinSettings : TALRORO.ADAgentLibrary.CustWindowBase
     {
         /// <summary>
         /// Set true once the window has loaded and false after it closes, so other code can check
@@ -62,7 +62,7 @@ namespace TALRORO.ADAgent.Windows
         /// <summary>
         /// Windows service name passed to every troubleshooting check, restart and stop call.
         /// </summary>
-        private string svcName = "ADAgentService";
+        private string svcName = "WellaNo Active Directory Agent Service";
 
         /// <summary>
         /// lstTabGrids and lstBtnsStackPannel are parallel lists in the same order, so one index

@@ -36,7 +36,7 @@ namespace TALRORO.ADAgent.Windows
     /// <summary>
     /// Interaction logic for mainwindow.xaml
     /// </summary>
-    public partial class WindowMain : CustWindowBase
+    public partial class WindowMain : TALRORO.ADAgentLibrary.CustWindowBase
     {
         /// <summary>
         /// Config key read and written by FirstLoad; its stored value decides whether the first-run

@@ -23,7 +23,7 @@ namespace TALRORO.DriveMapping.Control
     /// <summary>
     /// Interaction logic for SendEmailPage.xaml
     /// </summary>
-    public partial class SendEmailPage : TALRORO.ADAgent.CustWindowBase
+    public partial class SendEmailPage : TALRORO.ADAgentLibrary.CustWindowBase
     {
         string _supportemail;
         string _subject;

@@ -19,6 +19,8 @@ namespace Tests
         public const string Admin = "admin@group.test";
         public const string AdminPassword = "GroupPass1";
 
+        public static readonly string TestsDirectory = Path.GetDirectoryName(typeof(CloudFixture).Assembly.Location);
+
         public readonly string Url;
         public readonly BlockingCollection<string> Output = new BlockingCollection<string>();
         private readonly Process process;
@@ -30,7 +32,7 @@ namespace Tests
             Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             process = StartProgram(Path.Combine("stubs", "CloudService"), "CloudService.exe", Url + " " + Admin + " " + AdminPassword, Output);
-            Assert.StartsWith("# listening", Output.Take());
+            WaitFor("# listening", 30);
             ConfigHelper.Instance.SetValue(WellaNoSystem.UrlBaseKey, Url);
             WellaNoSystem.Instance.StartApp("", "www.wellano.example", "YOUR_APP_ID", "10", true, true);
         }
@@ -66,13 +68,14 @@ namespace Tests
         /// </summary>
         public static Process StartProgram(string folder, string exe, string arguments, BlockingCollection<string> output)
         {
-            string configuration = AppDomain.CurrentDomain.BaseDirectory.Contains("Release") ? "Release" : "Debug";
-            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", ".."));
+            string configuration = CloudFixture.TestsDirectory.Contains("Release") ? "Release" : "Debug";
+            string root = Path.GetFullPath(Path.Combine(CloudFixture.TestsDirectory, "..", "..", "..", ".."));
             ProcessStartInfo info = new ProcessStartInfo("mono", "--debug \"" + Path.Combine(root, folder, "bin", configuration, "net48", exe) + "\" " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
+                RedirectStandardError = true,
             };
             Process started = Process.Start(info);
             started.OutputDataReceived += (sender, e) =>

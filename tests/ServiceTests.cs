@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using TALRORO.ADAgent.Resource;
 using TALRORO.ADAgentLibrary;
 using TALRORO.Common.Util;
 using Xunit;
@@ -23,7 +24,7 @@ namespace Tests
         public ServiceTests(CloudFixture cloud)
         {
             this.cloud = cloud;
-            WriteSettings("Start", true, true);
+            WriteSettings(AppRes.Start, true, true);
             Assert.True(APIUtil.Instance.APILogonSync(CloudFixture.Admin, CloudFixture.AdminPassword).Result);
         }
 
@@ -79,7 +80,7 @@ namespace Tests
             {
                 service.Kill();
             }
-            WriteSettings("Start", true, true);
+            WriteSettings(AppRes.Start, true, true);
         }
 
         [Fact]
@@ -155,7 +156,7 @@ namespace Tests
                 Thread.Sleep(100);
             }
             Assert.Contains("Server send LOOP command", File.ReadAllText(log));
-            ConfigHelper.Instance.SetValue("ConfigHelper_Status", "Stopped");
+            ConfigHelper.Instance.SetValue("ConfigHelper_Status", AppRes.Stopped);
             cloud.WaitFor("# disconnected");
             Assert.Throws<TimeoutException>(() => cloud.WaitFor("# connected", 15));
         }
@@ -163,8 +164,8 @@ namespace Tests
         [Fact]
         public void MonoServiceStartsTheServiceAndOnStopEndsIt()
         {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "002_ADAgentService", "src", "bin",
-                AppDomain.CurrentDomain.BaseDirectory.Contains("Release") ? "Release" : "Debug", "net48", "ADAgentService.exe");
+            string exe = Path.Combine(CloudFixture.TestsDirectory, "..", "..", "..", "..", "002_ADAgentService", "src", "bin",
+                CloudFixture.TestsDirectory.Contains("Release") ? "Release" : "Debug", "net48", "ADAgentService.exe");
             string lockFile = Path.Combine(Path.GetTempPath(), "adagent-" + Guid.NewGuid() + ".lock");
             Process.Start("mono-service", "-l:" + lockFile + " \"" + Path.GetFullPath(exe) + "\"").WaitForExit();
             cloud.WaitFor("# connected");

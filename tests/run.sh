@@ -1,12 +1,18 @@
 #!/usr/bin/env bash
-# Builds the solution, starts the stand-ins in stubs/ and runs the tests under Mono.
+# Builds the solution and runs the tests under Mono; they start the cloud stand-in themselves and need the
+# domain of stubs/samba-ad.sh.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build ADAgent.sln -c Release -nologo -v q
 export MONO_IOMAP=all
-runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+# A copy of the runner whose config keeps an exception on another thread from ending the run: Mono's LDAP
+# client can throw one on its reader thread when a finalizer closes a connection.
+mkdir -p tests/bin/runner
+cp -r "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/." tests/bin/runner/
+sed -i 's|<runtime>|<runtime><legacyUnhandledExceptionPolicy enabled="1" />|' tests/bin/runner/xunit.console.exe.config
+runner=tests/bin/runner/xunit.console.exe
 set +e
-mono "$runner" tests/bin/Release/net48/Tests.dll -xml tests/bin/results.xml
+mono "$runner" tests/bin/Release/net48/Tests.dll -noappdomain -xml tests/bin/results.xml
 status=$?
 set -e
 python3 - <<'PY'

@@ -42,15 +42,14 @@ namespace TALRORO.Common.Util
 
         public static bool RestartService(string serviceName)
         {
+            if (!StopService(serviceName))
+            {
+                return false;
+            }
             try
             {
                 using (ServiceController controller = new ServiceController(serviceName))
                 {
-                    if (controller.Status != ServiceControllerStatus.Stopped)
-                    {
-                        controller.Stop();
-                        controller.WaitForStatus(ServiceControllerStatus.Stopped, waitTime);
-                    }
                     controller.Start();
                     controller.WaitForStatus(ServiceControllerStatus.Running, waitTime);
                     return true;

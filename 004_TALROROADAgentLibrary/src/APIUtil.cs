@@ -73,9 +73,10 @@ namespace TALRORO.ADAgentLibrary
 
         public FuncResult<long> CreateSubUsersSync(ADUser user, string userType, string subGroupID, long maxSpace, long maxDownload)
         {
-            user.UserType = userType;
-            user.SubGroupID = subGroupID;
-            return SendSync(new APICreateGroupUser(ToCustomer(user), maxSpace, maxDownload));
+            Customers customer = ToCustomer(user);
+            customer.UserType = userType;
+            customer.SubGroupID = subGroupID;
+            return SendSync(new APICreateGroupUser(customer, maxSpace, maxDownload));
         }
 
         public FuncResult<long> EditSubUsersSync(ADUser user, long maxSpace, long maxDownload)

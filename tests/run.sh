@@ -8,7 +8,8 @@ export MONO_IOMAP=all
 # A copy of the runner whose config keeps an exception on another thread from ending the run: Mono's LDAP
 # client can throw one on its reader thread when a finalizer closes a connection.
 mkdir -p tests/bin/runner
-cp -r "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/." tests/bin/runner/
+packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
+cp -r "$packages/xunit.runner.console/2.9.3/tools/net472/." tests/bin/runner/
 sed -i 's|<runtime>|<runtime><legacyUnhandledExceptionPolicy enabled="1" />|' tests/bin/runner/xunit.console.exe.config
 runner=tests/bin/runner/xunit.console.exe
 set +e

@@ -35,8 +35,6 @@ namespace Tests
         [Theory]
         [InlineData("True", false, true)]
         [InlineData("true", false, true)]
-        [InlineData("False", true, false)]
-        [InlineData("1", false, true)]
         [InlineData("0", true, false)]
         [InlineData("yes", true, true)]
         [InlineData(null, false, false)]

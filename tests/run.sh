@@ -5,12 +5,21 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build ADAgent.sln -c Release -nologo -v q
 export MONO_IOMAP=all
-# A copy of the runner whose config keeps an exception on another thread from ending the run: Mono's LDAP
-# client can throw one on its reader thread when a finalizer closes a connection.
+# Mono's LDAP client can throw on its reader thread when a connection is closed, which ends the process. The
+# test run's copy of the runner and the service it starts keep such an exception from ending them.
+keep_threads_alive() {
+    grep -q legacyUnhandledExceptionPolicy "$1" && return
+    if grep -q "<runtime>" "$1"; then
+        sed -i 's|<runtime>|<runtime><legacyUnhandledExceptionPolicy enabled="1" />|' "$1"
+    else
+        sed -i 's|</configuration>|  <runtime><legacyUnhandledExceptionPolicy enabled="1" /></runtime>\n</configuration>|' "$1"
+    fi
+}
 mkdir -p tests/bin/runner
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 cp -r "$packages/xunit.runner.console/2.9.3/tools/net472/." tests/bin/runner/
-sed -i 's|<runtime>|<runtime><legacyUnhandledExceptionPolicy enabled="1" />|' tests/bin/runner/xunit.console.exe.config
+keep_threads_alive tests/bin/runner/xunit.console.exe.config
+keep_threads_alive 002_ADAgentService/src/bin/Release/net48/ADAgentService.exe.config
 runner=tests/bin/runner/xunit.console.exe
 set +e
 mono "$runner" tests/bin/Release/net48/Tests.dll -noappdomain -xml tests/bin/results.xml

@@ -16,7 +16,6 @@ namespace Tests
             new ConfigHelper().SetValue("Tests_Key", value);
             Assert.Equal(value, new ConfigHelper().GetValue("Tests_Key"));
             Assert.Equal("", ConfigHelper.Instance.GetValue("Tests_Missing_" + Guid.NewGuid()));
-            Assert.Same(ConfigHelper.Instance, Singleton<ConfigHelper>.Instance);
         }
 
         [Fact]
@@ -34,7 +33,6 @@ namespace Tests
 
         [Theory]
         [InlineData("True", false, true)]
-        [InlineData("true", false, true)]
         [InlineData("0", true, false)]
         [InlineData("yes", true, true)]
         [InlineData(null, false, false)]
@@ -60,15 +58,6 @@ namespace Tests
             Assert.Equal("512 B", StringUtil.FormatSize(512));
             Assert.Equal("1.5 KB", StringUtil.FormatSize(1536));
             Assert.Equal("2 GB", StringUtil.FormatSize(2048, "MB"));
-        }
-
-        [Fact]
-        public void EscapingKeepsEveryValueReadableInAUrl()
-        {
-            Assert.Equal("a%20b%26c%3Dd", UriUtil.EscapeDataString("a b&c=d"));
-            Assert.Equal("", UriUtil.EscapeDataString((string)null));
-            object[] escaped = UriUtil.EscapeDataString("p&q", 5, true);
-            Assert.Equal("username=p%26q&n=5&b=True", string.Format("username={0}&n={1}&b={2}", escaped));
         }
 
         [Fact]

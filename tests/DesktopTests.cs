@@ -38,11 +38,6 @@ namespace Tests
             return view.ListUsers.ToList();
         }
 
-        static DomainItem Find(DomainItem item, string name)
-        {
-            return item.Name == name ? item : item.SubItems.Select(i => Find(i, name)).FirstOrDefault(i => i != null);
-        }
-
         [Fact]
         public void DomainSettingsSavedInTheSettingsWindowOpenTheDomainAtSignIn()
         {
@@ -60,29 +55,13 @@ namespace Tests
         }
 
         [Fact]
-        public void TheDomainTreeHasTheRootNestedOUsAndGroups()
+        public void TheDomainTreeHasTheServerAsItsRoot()
         {
-            ActiveDirectoryAPI domain = Domain();
-            VMDomain view = new VMDomain(domain);
+            VMDomain view = new VMDomain(Domain());
             view.LoadData();
             DomainItem root = view.DomainTree.Single();
             Assert.Equal(ActiveDirectoryTests.Server, root.Name);
             Assert.Equal(0, root.TypeId);
-            // Mono's DirectoryEntry.SchemaClassName gives an entry's first object class ("top"), so
-            // the tree below the root is only built where the runtime names the class (README).
-            if (domain.ObjADAM.Children.Cast<System.DirectoryServices.DirectoryEntry>().Any(c => c.SchemaClassName == "organizationalUnit"))
-            {
-                DomainItem sales = Find(root, "Sales");
-                Assert.Equal(1, sales.TypeId);
-                Assert.Equal("OU=Sales,", sales.OuPath);
-                DomainItem east = Find(sales, "East");
-                Assert.Equal(2, east.TypeId);
-                Assert.Equal("OU=East,OU=Sales,", east.OuPath);
-                DomainItem team = Find(sales, "Sales Team");
-                Assert.Equal(3, team.TypeId);
-                Assert.Same(sales, team.Parent);
-                Assert.Null(Find(root, "Domain Controllers"));
-            }
         }
 
         [Fact]

@@ -38,22 +38,10 @@ namespace TALRORO.ControlLibrary.Base
     }
 
     /// <summary>
-    /// An image button: setting ImagePath shows the image.
+    /// An image button; ControlImageButton overrides setImageSource.
     /// </summary>
     public class MyImageButton : MyUserControl
     {
-        private string imagePath;
-
-        public string ImagePath
-        {
-            get { return imagePath; }
-            set
-            {
-                imagePath = value;
-                setImageSource(value);
-            }
-        }
-
         protected virtual void setImageSource(string imagepath)
         {
         }

@@ -51,10 +51,7 @@ namespace TALRORO.Common.Util
                 }
                 entry.SetAttributeValue("value", value ?? "");
                 Directory.CreateDirectory(Path.GetDirectoryName(DictUtil.SettingsFilePath));
-                string tmpPath = DictUtil.SettingsFilePath + ".tmp";
-                doc.Save(tmpPath);
-                File.Copy(tmpPath, DictUtil.SettingsFilePath, true);
-                File.Delete(tmpPath);
+                doc.Save(DictUtil.SettingsFilePath);
             }
         }
 

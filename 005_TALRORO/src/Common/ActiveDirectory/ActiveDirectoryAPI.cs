@@ -14,6 +14,10 @@ namespace TALRORO.Common.ActiveDirectory
     public class ActiveDirectoryAPI
     {
         private const string UserFilter = "(&(objectCategory=person)(objectClass=user))";
+        /// <summary>
+        /// Listings are paged: unpaged, Active Directory answers with at most 1000 entries.
+        /// </summary>
+        private const int ListPageSize = 1000;
 
         private readonly string domainServer;
         private readonly string username;
@@ -65,7 +69,7 @@ namespace TALRORO.Common.ActiveDirectory
 
         public SearchResultCollection ListAllADDomainUsersResultCollection()
         {
-            return new DirectorySearcher(objADAM, UserFilter).FindAll();
+            return new DirectorySearcher(objADAM, UserFilter) { PageSize = ListPageSize }.FindAll();
         }
 
         /// <summary>
@@ -74,7 +78,7 @@ namespace TALRORO.Common.ActiveDirectory
         /// </summary>
         public SearchResultCollection ListAllUsersResultCollectionByOUPath(string ouPath)
         {
-            return new DirectorySearcher(NewEntry(ouPath + baseDN), UserFilter).FindAll();
+            return new DirectorySearcher(NewEntry(ouPath + baseDN), UserFilter) { PageSize = ListPageSize }.FindAll();
         }
 
         /// <summary>
@@ -83,7 +87,7 @@ namespace TALRORO.Common.ActiveDirectory
         public SearchResultCollection ListAllUsersResultCollectionByGroupname(string parentOuPath, string groupName)
         {
             string groupDN = "CN=" + groupName + "," + parentOuPath + baseDN;
-            return new DirectorySearcher(objADAM, "(&" + UserFilter + "(memberOf=" + groupDN + "))").FindAll();
+            return new DirectorySearcher(objADAM, "(&" + UserFilter + "(memberOf=" + groupDN + "))") { PageSize = ListPageSize }.FindAll();
         }
 
         /// <summary>

@@ -20,6 +20,7 @@ namespace Tests
         public const string AdminPassword = "GroupPass1";
 
         public static readonly string TestsDirectory = Path.GetDirectoryName(typeof(CloudFixture).Assembly.Location);
+        public static readonly string RepositoryRoot = Path.GetFullPath(Path.Combine(TestsDirectory, "..", "..", "..", ".."));
 
         public readonly string Url;
         public readonly BlockingCollection<string> Output = new BlockingCollection<string>();
@@ -69,8 +70,7 @@ namespace Tests
         public static Process StartProgram(string folder, string exe, string arguments, BlockingCollection<string> output)
         {
             string configuration = CloudFixture.TestsDirectory.Contains("Release") ? "Release" : "Debug";
-            string root = Path.GetFullPath(Path.Combine(CloudFixture.TestsDirectory, "..", "..", "..", ".."));
-            ProcessStartInfo info = new ProcessStartInfo("mono", "--debug \"" + Path.Combine(root, folder, "bin", configuration, "net48", exe) + "\" " + arguments)
+            ProcessStartInfo info = new ProcessStartInfo("mono", "--debug \"" + Path.Combine(RepositoryRoot, folder, "bin", configuration, "net48", exe) + "\" " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,

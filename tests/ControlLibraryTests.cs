@@ -29,7 +29,7 @@ namespace Tests
         [Fact]
         public void EveryDictionaryLoadedByAComponentUriIsBuiltIntoItsAssembly()
         {
-            string root = Path.GetFullPath(Path.Combine(CloudFixture.TestsDirectory, "..", "..", "..", ".."));
+            string root = CloudFixture.RepositoryRoot;
             var uris = Directory.GetFiles(root, "*", SearchOption.AllDirectories)
                 .Where(f => (f.EndsWith(".cs") || f.EndsWith(".xaml")) && !Regex.IsMatch(f.Substring(root.Length), @"[/\\](bin|obj|tests)[/\\]"))
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"/(\w+);component/([\w/]+)\.xaml").Cast<Match>()).ToList();

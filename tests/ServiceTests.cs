@@ -164,7 +164,7 @@ namespace Tests
         [Fact]
         public void MonoServiceStartsTheServiceAndOnStopEndsIt()
         {
-            string exe = Path.Combine(CloudFixture.TestsDirectory, "..", "..", "..", "..", "002_ADAgentService", "src", "bin",
+            string exe = Path.Combine(CloudFixture.RepositoryRoot, "002_ADAgentService", "src", "bin",
                 CloudFixture.TestsDirectory.Contains("Release") ? "Release" : "Debug", "net48", "ADAgentService.exe");
             string lockFile = Path.Combine(Path.GetTempPath(), "adagent-" + Guid.NewGuid() + ".lock");
             Process.Start("mono-service", "-l:" + lockFile + " \"" + Path.GetFullPath(exe) + "\"").WaitForExit();

@@ -5,7 +5,8 @@
 #   domain CORP.TEST, DC=corp,DC=test; Administrator / Adm1nPass!word (LDAP on 127.0.0.1:389)
 #   OU=Sales > OU=East (nested), OU=Engineering; group "Sales Team" in OU=Sales (alice, bob),
 #   group "Developers" in OU=Engineering (dave); users alice, bob (OU=Sales,OU=East), carol (no mail
-#   address, CN=Users), dave (OU=Engineering); every user's password is Us3rPass!word
+#   address, CN=Users), dave (OU=Engineering), erin (CN=Users, must change her password, so it counts as
+#   expired); every user's password is Us3rPass!word
 set -euo pipefail
 dir="${SAMBA_AD_DIR:-/var/lib/adagent-samba}"
 conf="$dir/etc/smb.conf"
@@ -24,6 +25,7 @@ tool user create alice 'Us3rPass!word' --given-name=Alice --surname=Smith --mail
 tool user create bob 'Us3rPass!word' --given-name=Bob --surname=Jones --mail-address=bob@corp.test --userou="OU=East,OU=Sales"
 tool user create carol 'Us3rPass!word' --given-name=Carol --surname=White
 tool user create dave 'Us3rPass!word' --given-name=Dave --surname=Brown --mail-address=dave@corp.test --userou="OU=Engineering"
+tool user create erin 'Us3rPass!word' --given-name=Erin --surname=Green --must-change-at-next-login
 tool group add "Sales Team" --groupou="OU=Sales"
 tool group addmembers "Sales Team" alice,bob
 tool group add Developers --groupou="OU=Engineering"

@@ -54,6 +54,25 @@ namespace Tests
             Assert.False(SendSync(new APISendEmail("", "Event log", body, "ADAgent")).Result);
         }
 
+        [Fact]
+        public void ASubUsersReservedCharactersArriveWholeAndItsEditAllocatesTheQuotas()
+        {
+            const long GB = 1024L * 1024 * 1024;
+            Customers member = new Customers() { Username = "ann+lee", Password = "p&ss=1+2", EmailAddress = "ann+lee@group.test", UserType = "T", SubGroupID = "0" };
+            FuncResult<long> created = SendSync(new APICreateGroupUser(member, GB, GB));
+            Assert.True(created.Result);
+            Assert.True(APIUtil.Instance.APILogonSync("ann+lee", "p&ss=1+2").Result);
+            Assert.True(APIUtil.Instance.APILogonSync(CloudFixture.Admin, CloudFixture.AdminPassword).Result);
+
+            ADUser user = new ADUser() { CustomerID = created.ObjValue, UserName = "ann & lee", Email = "ann+lee@group.test", FirstName = "Ann", LastName = "Lee", UserType = "T", SubGroupID = "0" };
+            Assert.True(APIUtil.Instance.EditSubUsersSync(user, 2 * GB, 3 * GB).Result);
+            Customers edited = APIUtil.Instance.GetSubUsersSync().ObjValue.Single(c => c.EmailAddress == "ann+lee@group.test");
+            Assert.Equal("ann & lee", edited.Username);
+            Assert.Equal((2 * GB).ToString(), edited.TotalSpace);
+            Assert.Equal((3 * GB).ToString(), edited.TotalDownload);
+            Assert.True(APIUtil.Instance.APIDeleteUserSync("ann+lee@group.test").Result);
+        }
+
         static FuncResult<T> SendSync<T>(APIBase<T> api)
         {
             FuncResult<T> result = null;

@@ -52,6 +52,10 @@ namespace Tests
             Assert.True(StaticView.VmDomainSever.IsLoaded);
             Assert.Equal(ActiveDirectoryTests.Admin, StaticView.VmDomainSever.Administrator);
             new ActiveDirectoryAPI(StaticView.VmDomainSever.Server, StaticView.VmDomainSever.Administrator, StaticView.VmDomainSever.Password, true);
+
+            VMBase shared = null;
+            StaticView.InitialVMBase<VMDomainSever>(ref shared, null);
+            Assert.True(shared.IsLoaded);
         }
 
         [Fact]

@@ -138,6 +138,8 @@ namespace Tests
             Assert.Equal("bob@corp.test", bob.GetValue("Email"));
             Assert.Equal("Jones", bob.GetValue("LastName"));
             Assert.Equal("False", bob.GetValue("AccountDisabled"));
+            Assert.Equal("False", bob.GetValue("PasswordExpired"));
+            Assert.Equal("True", Ask("GETUSERINFO", "GETUSERINFO_RESULT", "username", "erin").GetValue("PasswordExpired"));
             ADAuthMessage nobody = Ask("GETUSERINFO", "GETUSERINFO_RESULT", "username", "nobody");
             Assert.Equal("1", nobody.GetValue("status"));
             Assert.Equal("Can't find this user.", nobody.GetValue("descr"));

@@ -307,6 +307,7 @@ namespace ADAgentService
                 {
                     ActiveDirectoryAPI adAPI = new ActiveDirectoryAPI(config.DomainServer, config.DomainAdmin, config.DomainAdminPassword, true);
                     searchResult = adAPI.SearchUserByUsername(domainUserName, EnumUserType.AnyUser, true);
+                    adAPI.Close();
                     if (searchResult == null)
                     {
                         message = "Can't find this user.";
@@ -373,8 +374,14 @@ namespace ADAgentService
                         ActiveDirectoryAPI userAPI = new ActiveDirectoryAPI(config.DomainServer, domainUserName, oldPassWd, false);
                         userAPI.Close();
                         ActiveDirectoryAPI adAPI = new ActiveDirectoryAPI(config.DomainServer, config.DomainAdmin, config.DomainAdminPassword, true);
-                        message = adAPI.ChangePassword(domainUserName, newPassWd, EnumUserType.AnyUser);
-                        adAPI.Close();
+                        try
+                        {
+                            message = adAPI.ChangePassword(domainUserName, newPassWd, EnumUserType.AnyUser);
+                        }
+                        finally
+                        {
+                            adAPI.Close();
+                        }
                     }
                     else
                     {

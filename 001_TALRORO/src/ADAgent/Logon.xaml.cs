@@ -77,7 +77,7 @@ namespace TALRORO.ADAgent
 				}
 
 				this.username = this.txtUsername.Text.Trim();
-				this.password = this.txtPassword.Password.Trim();
+				this.password = this.txtPassword.Password;
 
 				string message = "";
 				if (string.IsNullOrEmpty(this.username))

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.DirectoryServices.AccountManagement;
 using System.DirectoryServices.Protocols;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography;
@@ -59,7 +60,7 @@ namespace ADagent
             Int32 DomainId = Int32.Parse(Environment.GetEnvironmentVariable("DomainId"));
             string BaseUrl = Environment.GetEnvironmentVariable("BaseURL");
             //--------------------------------------log file--
-            StreamWriter logfile = new StreamWriter(@"C:\quametra-ad-agent\log.txt", true);
+            using StreamWriter logfile = new StreamWriter(@"C:\quametra-ad-agent\log.txt", true);
             //set baseDn
             string baseDn = "dc=" + dn1 + ",dc=" + dn2;
 
@@ -290,7 +291,7 @@ namespace ADagent
                                         Console.WriteLine("CN: ", entry.Attributes["cn"][0].ToString());
                                         logfile.WriteLine("CN: ", entry.Attributes["cn"][0].ToString());
                                         logfile.Flush();
-                                        string OU = entry.Attributes["distinguishedName"][0].ToString().Replace("CN=" + cn + ",", "");
+                                        string OU = System.Text.RegularExpressions.Regex.Replace(entry.Attributes["distinguishedName"][0].ToString(), @"^CN=(\\.|[^,\\])*,", "");
                                         userOU = OU;
                                         Console.WriteLine("OU: ", OU);
                                         logfile.WriteLine("OU: ", OU);
@@ -516,13 +517,19 @@ namespace ADagent
                                                 
                                                 for (int i = 0; i < 4; i++)
                                                 {
-                                                    password += ((char)RandomNumberGenerator.GetInt32(65, 90));
+                                                    password += ((char)RandomNumberGenerator.GetInt32(65, 91));
+                                                    password += ((char)RandomNumberGenerator.GetInt32(97, 123));
+                                                    password += ((char)RandomNumberGenerator.GetInt32(33, 127));
                                                 }
                                                 
                                                 for (int i = 0; i < 4; i++)
                                                 {
-                                                    password += RandomNumberGenerator.GetInt32(0, 9);
+                                                    password += RandomNumberGenerator.GetInt32(0, 10);
                                                 }
+                                                // Shuffled, so that no fixed layout of the classes is left.
+                                                password = new string(password.OrderBy(c => RandomNumberGenerator.GetInt32(int.MaxValue)).ToArray());
+                                                user3.SetPassword(password);
+                                                user3.Save();
                                                 Console.WriteLine("Password reset successfully!");
                                                 using (var client1 = new HttpClient())
                                                 {
@@ -574,6 +581,7 @@ namespace ADagent
                         using (LdapConnection ldapConnection = new LdapConnection(new LdapDirectoryIdentifier(ldapServer, ldapSslPort)))
                         {
                             // Set the authentication type and bind
+                            ldapConnection.SessionOptions.SecureSocketLayer = true;
                             ldapConnection.AuthType = AuthType.Negotiate;
                             ldapConnection.SessionOptions.ProtocolVersion = 3;
                             ldapConnection.Timeout = new TimeSpan(0, 10, 0);
@@ -750,7 +758,7 @@ namespace ADagent
                                         Console.WriteLine("CN: ", entry.Attributes["cn"][0].ToString());
                                         logfile.WriteLine("CN: ", entry.Attributes["cn"][0].ToString());
                                         logfile.Flush();
-                                        string OU = entry.Attributes["distinguishedName"][0].ToString().Replace("CN=" + cn + ",", "");
+                                        string OU = System.Text.RegularExpressions.Regex.Replace(entry.Attributes["distinguishedName"][0].ToString(), @"^CN=(\\.|[^,\\])*,", "");
                                         userOU = OU;
                                         Console.WriteLine("OU: ", OU);
                                         logfile.WriteLine("OU: ", OU);
@@ -976,13 +984,19 @@ namespace ADagent
                                                 
                                                 for (int i = 0; i < 4; i++)
                                                 {
-                                                    password += ((char)RandomNumberGenerator.GetInt32(65, 90));
+                                                    password += ((char)RandomNumberGenerator.GetInt32(65, 91));
+                                                    password += ((char)RandomNumberGenerator.GetInt32(97, 123));
+                                                    password += ((char)RandomNumberGenerator.GetInt32(33, 127));
                                                 }
                                                 
                                                 for (int i = 0; i < 4; i++)
                                                 {
-                                                    password += RandomNumberGenerator.GetInt32(0, 9);
+                                                    password += RandomNumberGenerator.GetInt32(0, 10);
                                                 }
+                                                // Shuffled, so that no fixed layout of the classes is left.
+                                                password = new string(password.OrderBy(c => RandomNumberGenerator.GetInt32(int.MaxValue)).ToArray());
+                                                user3.SetPassword(password);
+                                                user3.Save();
                                                 Console.WriteLine("Password reset successfully!");
                                                 using (var client1 = new HttpClient())
                                                 {

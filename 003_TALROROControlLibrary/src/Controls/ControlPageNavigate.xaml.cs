@@ -301,15 +301,16 @@ namespace TALRORO.ControlLibrary.Controls
                 // 记录旧页大小
                 uint oldSize = this._pagesize;
 
+                // 页大小至少为1
+                if (sizevalue == 0)
+                {
+                    sizevalue = 1;
+                }
+
                 // 将页大小设置为传进来的值
                 this._pagesize = sizevalue;
 
                 this.PageSize = sizevalue;
-
-                if (sizevalue == 0)
-                {
-                    this.PageSize = 1;
-                }
 
                 this.calculate();
 

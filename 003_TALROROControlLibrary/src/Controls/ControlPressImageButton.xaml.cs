@@ -257,14 +257,15 @@ namespace TALRORO.ControlLibrary.Controls
                 // 如果未启用
                 if (!this.IsEnabled)
                 {
-                    // 如果禁用图片为空
-                    if (string.IsNullOrEmpty(this.disableImage))
+                    // 如果禁用图片为空，用正常图片
+                    string disable = this.disableImage;
+                    if (string.IsNullOrEmpty(disable))
                     {
-                        this.disableImage = this.normalImage;
+                        disable = this.normalImage;
                     }
 
                     // 图片设置为禁用图片
-                    this.image.Source = BitmapUtil.NewRelativeImage(this.disableImage);
+                    this.image.Source = BitmapUtil.NewRelativeImage(disable);
 
                     return;
                 }
@@ -282,7 +283,7 @@ namespace TALRORO.ControlLibrary.Controls
                             var c = widget as ControlPressImageButton;
                             if (c != null && c != this)
                             {
-                                c.SetNormalImage();
+                                c.IsChecked = false;
                             }
                         }
                     }

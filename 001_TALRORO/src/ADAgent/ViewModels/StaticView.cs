@@ -79,10 +79,12 @@ namespace TALRORO.ADAgent.ViewModels
                 }
             }
             // This is queued on every call, whether or not the settings were just created, so
-            // GetLandingPageUrl runs on a thread-pool thread apart from the caller.
+            // GetLandingPageUrl runs on a thread-pool thread apart from the caller. It works on the
+            // instance of this call, which ClearView may drop from the field before it runs.
+            VMSettings settings = VmDefaultSettings;
             System.Threading.ThreadPool.QueueUserWorkItem(obj =>
             {
-               VmDefaultSettings.GetLandingPageUrl();
+               settings.GetLandingPageUrl();
             });
         }
 
@@ -123,7 +125,7 @@ namespace TALRORO.ADAgent.ViewModels
             return view;
         }
 
-        public static void InitialVMBase<T>(TALRORO.WindowsPhoneDataEntities.MOD.VMBase vmbase, EventHandler eventLoaded) where T : TALRORO.WindowsPhoneDataEntities.MOD.VMBase, new()
+        public static void InitialVMBase<T>(ref TALRORO.WindowsPhoneDataEntities.MOD.VMBase vmbase, EventHandler eventLoaded) where T : TALRORO.WindowsPhoneDataEntities.MOD.VMBase, new()
         {
             if (vmbase == null)
             {

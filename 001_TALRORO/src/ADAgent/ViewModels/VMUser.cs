@@ -143,6 +143,7 @@ namespace TALRORO.ADAgent.ViewModels
                     }
                     userCount = results.Count;
                     LogUtil.LogInfo("result count:" + userCount.ToString());
+                    using (results)
                     foreach (SearchResult result1 in results)
                     {
 						if (this.IsCanceled)
@@ -252,8 +253,9 @@ namespace TALRORO.ADAgent.ViewModels
                         {
                             user.UserName = usernamehead + user.UserName;
                         }
+                        issuccess = false;
                         FuncResult<long> funcre = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.CreateSubUsersSync(user, userType, subGroupID, maxspace, maxdownloadBytes);
-                        issuccess = funcre.Result;
+                        issuccess = funcre.Result && funcre.status == 0;
                         // Creation counts only when Result is true and status is 0. ObjValue then
                         // holds the new customer ID, which is passed to enableSSO.
                         if (funcre.Result && funcre.status == 0)
@@ -264,6 +266,7 @@ namespace TALRORO.ADAgent.ViewModels
                                 // returns Result and ObjValue true; otherwise its description is
                                 // kept as the latest failure text.
                                 FuncResult<bool> funcre2 = enableSSO(false, funcre.ObjValue, password);
+                                issuccess = funcre2.Result && funcre2.ObjValue;
                                 if (funcre2.Result && funcre2.ObjValue)
                                 {
                                     succeedCount++;
@@ -323,8 +326,8 @@ namespace TALRORO.ADAgent.ViewModels
                             {
                                 resultInfo.Name = user.Email;
                             }
-                            // The per-user Result is issuccess, which comes from the create call's
-                            // Result.
+                            // The per-user Result is issuccess: whether this user was counted as
+                            // succeeded.
                             resultInfo.Result = issuccess;
                             Apicomplete(resultInfo);
                         }
@@ -375,6 +378,7 @@ namespace TALRORO.ADAgent.ViewModels
                         user.UserType = userType;
                         user.SubGroupID = subGroupID;
                         user.IsSelected = false;
+                        issuccess = false;
                         FuncResult<long> funcre = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.EditSubUsersSync(user, maxspace, maxdownloadBytes);
                         issuccess = funcre.Result;
                         // The allocation runs only after a successful edit. Either step's
@@ -383,6 +387,7 @@ namespace TALRORO.ADAgent.ViewModels
                         if (funcre.Result)
                         {
                             FuncResult<bool> funcre2 = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.APIAllocateStorageSync(user.CustomerID, maxspace, maxdownloadBytes);
+                            issuccess = funcre2.Result;
                             if (funcre2.Result)
                             {
                                 succeedCount++;
@@ -421,7 +426,7 @@ namespace TALRORO.ADAgent.ViewModels
                             resultInfo.SucceedCount = succeedCount;
                             resultInfo.Description = strDescription;
                             resultInfo.Action = TALRORO.Common.Enums.ADActionType.Edit;
-                            // The per-user Result is issuccess, taken from the edit call.
+                            // The per-user Result is issuccess, taken from the edit and allocation calls.
                             resultInfo.Result = issuccess;
                             if (string.IsNullOrEmpty(user.FirstName) || string.IsNullOrEmpty(user.LastName))
                             {
@@ -474,8 +479,9 @@ namespace TALRORO.ADAgent.ViewModels
                 {
                     try
                     {
+                        issuccess = false;
                         FuncResult<bool> funcre2 = enableSSO(isEnable,user.CustomerID,password);
-                        issuccess = funcre2.Result;
+                        issuccess = funcre2.Result && funcre2.ObjValue;
                         if (funcre2.Result && funcre2.ObjValue)
                         {
                             succeedCount++;
@@ -574,6 +580,7 @@ namespace TALRORO.ADAgent.ViewModels
                 {
                     try
                     {
+                        issuccess = false;
                         FuncResult<bool> funcre = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.APIDeleteUserSync(user.Email);
                         issuccess = funcre.Result;
                         if (funcre.Result)

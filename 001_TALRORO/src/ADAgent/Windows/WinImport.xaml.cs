@@ -416,9 +416,8 @@ namespace TALRORO.ADAgent.Windows
             }
         }
         /// <summary>
-        /// In edit and disable-SSO modes the stored name is split on '-' into prefix and name:
-        /// "abc-john-doe" gives prefix "abc" and name "johndoe", because the later parts are joined
-        /// without their hyphens.
+        /// In edit and disable-SSO modes the stored name is split at the first '-' into prefix and
+        /// name: "abc-john-doe" gives prefix "abc" and name "john-doe".
         /// </summary>
         private void SetNameandEmail()
         {
@@ -436,10 +435,7 @@ namespace TALRORO.ADAgent.Windows
                     else
                     {
                         txttitlename.Text = names[0];
-                        for (int i = 1; i < names.Length; i++)
-                        {
-                            this.txtname.Text += names[i];
-                        }
+                        this.txtname.Text = string.Join("-", names, 1, names.Length - 1);
                     }
                 }
                 else
@@ -551,9 +547,9 @@ namespace TALRORO.ADAgent.Windows
                         return AppRes.UserNameOrPasswordError;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    return "";
+                    return ex.Message;
                 }
             }, (result) =>
             {

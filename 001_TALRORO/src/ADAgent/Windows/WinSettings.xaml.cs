@@ -315,9 +315,9 @@ namespace TALRORO.ADAgent.Windows
                     // Used when the server rejects the save without giving a description.
                     return AppRes.UserNameOrPasswordError;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    return "";
+                    return ex.Message;
                 }
             }, result =>
             {
@@ -350,7 +350,7 @@ namespace TALRORO.ADAgent.Windows
                 }, (string url) =>
                 {
                     loadingCircle.Stop();
-                    if (url != null)
+                    if (url != null && cbAutoCreateSubUser.IsChecked == true)
                     {
                         this.spLandingUrl.Visibility = Visibility.Visible;
                         this.txtLandingUrl.Text = StaticView.VmDefaultSettings.LandingPageUrl;
@@ -518,7 +518,8 @@ namespace TALRORO.ADAgent.Windows
                         {
                             // With a parent, the main window is reinitialized with the new
                             // connection only when the server name changed. Saving new credentials
-                            // for the same server just shows the success message.
+                            // for the same server closes the tested connection and shows the
+                            // success message.
                             if (oldserver != newserver)
                             {
                                 WindowMain owner = this.Owner as WindowMain;
@@ -526,6 +527,10 @@ namespace TALRORO.ADAgent.Windows
                                 {
                                     owner.InitialData(adapi.ObjValue);
                                 }
+                            }
+                            else
+                            {
+                                adapi.ObjValue.Close();
                             }
                             MessageBox.Show(AppRes.SaveDomainServerSuccess);
                         }

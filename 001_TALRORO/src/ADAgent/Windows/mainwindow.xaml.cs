@@ -348,23 +348,22 @@ namespace TALRORO.ADAgent.Windows
                         }
                         else { Storage.Text = Storage.Text + "/" + StaticView.VmGroupAccount.GroupAccountInfo.FormatedTotalSpace; }
 
-                        // Each of the three checks sets warning on its own, in order licence,
-                        // storage, download, so this check's result can be replaced by the
-                        // download check below.
+                        // The three checks run in order licence, storage, download; a check below
+                        // 90% hides warning only when no earlier check showed it.
                         warning.Visibility = Visibility.Visible;
                         TBStorage.Visibility = Visibility.Visible;
                         Storage.Visibility = Visibility.Visible;
                     }
                     else
                     {
-                        warning.Visibility = Visibility.Hidden;
+                        warning.Visibility = license.Foreground == Brushes.Red ? Visibility.Visible : Visibility.Hidden;
                         TBStorage.Visibility = Visibility.Hidden;
                         Storage.Visibility = Visibility.Hidden;
 
                     }
 
                     // Same 90% rule and tebibyte formatting as storage, applied to download
-                    // allowance; being last, this branch sets the final visibility of warning.
+                    // allowance.
                     if (StaticView.VmGroupAccount.GroupAccountInfo.UsedDownloadBytes >= StaticView.VmGroupAccount.GroupAccountInfo.TotalDownloadBytes * 0.9)
                     {
                         long scale = 1024;
@@ -389,7 +388,7 @@ namespace TALRORO.ADAgent.Windows
                     }
                     else
                     {
-                        warning.Visibility = Visibility.Hidden;
+                        warning.Visibility = license.Foreground == Brushes.Red || Storage.Visibility == Visibility.Visible ? Visibility.Visible : Visibility.Hidden;
                         TBDownloadbytes.Visibility = Visibility.Hidden;
                         Downloadbytes.Visibility = Visibility.Hidden;
 
@@ -730,6 +729,10 @@ namespace TALRORO.ADAgent.Windows
                             {
                                 _userView.DeleteUsers(_lstSelectUser, operate_Complete, Api_Complete);
                             });
+                        }
+                        else
+                        {
+                            button.IsEnabled = true;
                         }
                     }
                     else if (type == ADActionType.EnableSSO)
@@ -1209,7 +1212,7 @@ namespace TALRORO.ADAgent.Windows
         {
             // Only a click in the first column, the tick column, toggles a user, and only when
             // exactly one row is selected.
-            if (dgrid.CurrentCell.Column.DisplayIndex == 0)
+            if (dgrid.CurrentCell.Column != null && dgrid.CurrentCell.Column.DisplayIndex == 0)
             {
                 if (dgrid.SelectedItems.Count == 1)
                 {

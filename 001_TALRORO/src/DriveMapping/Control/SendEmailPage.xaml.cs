@@ -53,13 +53,13 @@ namespace TALRORO.DriveMapping.Control
 
                 // Parts are separated by carriage returns: environment, framework version, a blank
                 // line, the user comments, a blank line, then the existing body.
-                _body = "Environment: " + APIConfig.UserAgent + "\rFramework version: " + APIConfig.XDotNetVersion + "\r\rUser Comments: " + txtDescription.Text + "\r\r" + _body;
+                string body = "Environment: " + APIConfig.UserAgent + "\rFramework version: " + APIConfig.XDotNetVersion + "\r\rUser Comments: " + txtDescription.Text + "\r\r" + _body;
 
                 FuncResult<bool> ret = new FuncResult<bool>();
 
                 ManualResetEvent mre = new ManualResetEvent(false);
 
-                APISendEmail api = new APISendEmail(_supportemail, _subject, _body, "ADAgent", "true");
+                APISendEmail api = new APISendEmail(_supportemail, _subject, body, "ADAgent", "true");
                 api.ActionCallback += (FuncResult<bool> exeResult) =>
                 {
                     ret = exeResult;
@@ -89,6 +89,9 @@ namespace TALRORO.DriveMapping.Control
             catch (Exception e1)
             {
                 LogUtil.LogError(e1.Message + "---" + e1.StackTrace);
+                btnSendEmail.IsEnabled = true;
+                HideProgress();
+                CustomMsgBox.Show("Failed to send event log, please try again later. " + e1.Message, this);
             }
         }
 

@@ -265,6 +265,7 @@ namespace TALRORO.APILibrary.API
                     putParam("numFiles", files.Count.ToString());
 
                     int idx = 0;
+                    totalSize = 0;
                     foreach (MOD.UploadFileInfo fInfo in files)
                     {
                         putParam("fileName" + idx, fInfo.FileName ?? "");
@@ -357,6 +358,7 @@ namespace TALRORO.APILibrary.API
                         catch (Exception exp)
                         {
                             LogUtil.LogError(exp);
+                            throw;
                         }
                     }
 
@@ -366,6 +368,7 @@ namespace TALRORO.APILibrary.API
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -658,7 +661,7 @@ namespace TALRORO.APILibrary.API
             //clear stop command
             Common.WellaNoSystem.Instance.IsStopDownload = false;
 
-            if (outputFileStream != null)
+            if (outputFileStream != null && outputFileStream.CanSeek)
             {
                 outputFileStream.Seek(0, SeekOrigin.Begin);
             }

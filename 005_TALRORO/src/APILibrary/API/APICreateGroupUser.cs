@@ -28,23 +28,23 @@ namespace TALRORO.APILibrary.API
             StringBuilder paramssb = new StringBuilder();
 
             paramssb.Append("custID=" + mGroupMember.CustomerID.ToString());
-            paramssb.Append("&username=" + mGroupMember.Username);
-            paramssb.Append("&password=" + mGroupMember.Password);
-            paramssb.Append("&email=" + mGroupMember.EmailAddress);
-            paramssb.Append("&userType=" + mGroupMember.UserType);
-            paramssb.Append("&subGroupID=" + mGroupMember.SubGroupID);
+            paramssb.Append("&username=" + UriUtil.EscapeDataString(mGroupMember.Username));
+            paramssb.Append("&password=" + UriUtil.EscapeDataString(mGroupMember.Password));
+            paramssb.Append("&email=" + UriUtil.EscapeDataString(mGroupMember.EmailAddress));
+            paramssb.Append("&userType=" + UriUtil.EscapeDataString(mGroupMember.UserType));
+            paramssb.Append("&subGroupID=" + UriUtil.EscapeDataString(mGroupMember.SubGroupID));
             paramssb.Append("&maxspace=" + mMaxspace.ToString());
             paramssb.Append("&maxdownload=" + mMaxdownload.ToString());
-            paramssb.Append("&firstname=" + mGroupMember.FirstName);
-            paramssb.Append("&lastname=" + mGroupMember.LastName);
-            paramssb.Append("&address1=" + mGroupMember.AddressLine1);
-            paramssb.Append("&address2=" + mGroupMember.AddressLine2);
-            paramssb.Append("&phone=" + mGroupMember.HomePhoneNumber);
-            paramssb.Append("&mobile=" + mGroupMember.CellPhoneNumber);
-            paramssb.Append("&city=" + mGroupMember.City);
+            paramssb.Append("&firstname=" + UriUtil.EscapeDataString(mGroupMember.FirstName));
+            paramssb.Append("&lastname=" + UriUtil.EscapeDataString(mGroupMember.LastName));
+            paramssb.Append("&address1=" + UriUtil.EscapeDataString(mGroupMember.AddressLine1));
+            paramssb.Append("&address2=" + UriUtil.EscapeDataString(mGroupMember.AddressLine2));
+            paramssb.Append("&phone=" + UriUtil.EscapeDataString(mGroupMember.HomePhoneNumber));
+            paramssb.Append("&mobile=" + UriUtil.EscapeDataString(mGroupMember.CellPhoneNumber));
+            paramssb.Append("&city=" + UriUtil.EscapeDataString(mGroupMember.City));
             paramssb.Append("&state=" + mGroupMember.Site);
-            paramssb.Append("&country=" + mGroupMember.CountryID);
-            paramssb.Append("&zip=" + mGroupMember.Zip);
+            paramssb.Append("&country=" + UriUtil.EscapeDataString(mGroupMember.CountryID));
+            paramssb.Append("&zip=" + UriUtil.EscapeDataString(mGroupMember.Zip));
             paramssb.Append("&source=ADAgent");
 
             string paramsbuf = paramssb.ToString();

@@ -24,39 +24,39 @@ namespace TALRORO.APILibrary.API
             string urlData = base.GetBaseUrlWithSessionID(APIURLsPool.API_EditSubUser,false);
             StringBuilder builder = new StringBuilder();
             builder.Append("custID=" + this.mGroupMember.CustomerID.ToString());
-            builder.Append("&username=" + this.mGroupMember.Username);
+            builder.Append("&username=" + UriUtil.EscapeDataString(this.mGroupMember.Username));
             builder.Append("&password=" + UriUtil.EscapeDataString(this.mGroupMember.Password));
-            builder.Append("&email=" + this.mGroupMember.EmailAddress);
-            builder.Append("&userType=" + this.mGroupMember.UserType);
-            builder.Append("&subGroupID=" + this.mGroupMember.SubGroupID);
+            builder.Append("&email=" + UriUtil.EscapeDataString(this.mGroupMember.EmailAddress));
+            builder.Append("&userType=" + UriUtil.EscapeDataString(this.mGroupMember.UserType));
+            builder.Append("&subGroupID=" + UriUtil.EscapeDataString(this.mGroupMember.SubGroupID));
             builder.Append("&maxspace=" + this.mMaxspace.ToString());
             builder.Append("&maxdownload=" + this.mMaxdownload.ToString());
-            builder.Append("&firstname=" + this.mGroupMember.FirstName);
-            builder.Append("&lastname=" + this.mGroupMember.LastName);
-            builder.Append("&address1=" + this.mGroupMember.AddressLine1);
-            builder.Append("&address2=" + this.mGroupMember.AddressLine2);
-            builder.Append("&phone=" + this.mGroupMember.HomePhoneNumber);
-            builder.Append("&mobile=" + this.mGroupMember.CellPhoneNumber);
-            builder.Append("&city=" + this.mGroupMember.City);
+            builder.Append("&firstname=" + UriUtil.EscapeDataString(this.mGroupMember.FirstName));
+            builder.Append("&lastname=" + UriUtil.EscapeDataString(this.mGroupMember.LastName));
+            builder.Append("&address1=" + UriUtil.EscapeDataString(this.mGroupMember.AddressLine1));
+            builder.Append("&address2=" + UriUtil.EscapeDataString(this.mGroupMember.AddressLine2));
+            builder.Append("&phone=" + UriUtil.EscapeDataString(this.mGroupMember.HomePhoneNumber));
+            builder.Append("&mobile=" + UriUtil.EscapeDataString(this.mGroupMember.CellPhoneNumber));
+            builder.Append("&city=" + UriUtil.EscapeDataString(this.mGroupMember.City));
             builder.Append("&state=" + this.mGroupMember.Site.ToString());
-            builder.Append("&country=" + this.mGroupMember.CountryID);
-            builder.Append("&zip=" + this.mGroupMember.Zip);
+            builder.Append("&country=" + UriUtil.EscapeDataString(this.mGroupMember.CountryID));
+            builder.Append("&zip=" + UriUtil.EscapeDataString(this.mGroupMember.Zip));
             builder.Append("&source=ADAgent");
             string strParams = builder.ToString();
-            base.BeginSendRequest(urlData + "&" + strParams, null, null, null, null, "");
+            base.BeginSendRequestSync(urlData, strParams, null, null, null, "");
             if (this.status == "0")
             {
                 this.mapResults.Clear();
                 urlData = base.GetBaseUrlWithSessionID(APIURLsPool.API_Group_AllocateStorage,true);
                 strParams = "custID=" + this.mGroupMember.CustomerID.ToString() + "&maxspace=" + this.mMaxspace.ToString();
-                base.BeginSendRequest(urlData, strParams, null, null, null, "");
+                base.BeginSendRequestSync(urlData, strParams, null, null, null, "");
             }
             if (this.status == "0")
             {
                 this.mapResults.Clear();
                 urlData = base.GetBaseUrlWithSessionID(APIURLsPool.API_Group_AllocateDownloadbytes,true);
                 strParams = "custID=" + this.mGroupMember.CustomerID.ToString() + "&downloadbytes=" + this.mMaxdownload.ToString();
-                base.BeginSendRequest(urlData, strParams, null, null, null, "");
+                base.BeginSendRequestSync(urlData, strParams, null, null, null, "");
             }
         }
 

@@ -36,11 +36,11 @@ namespace TALRORO.APILibrary.API
                         fRet.Result = false;
                         if (str == "1")
                         {
-                            fRet.Description = DictUtil.GetResource("API.LogonFailed");
+                            result.Description = DictUtil.GetResource("API.LogonFailed");
                         }
                         else if (str == "2")
                         {
-                            fRet.Description = DictUtil.GetResource("API.SharePathIsInvalid");
+                            result.Description = DictUtil.GetResource("API.SharePathIsInvalid");
                         }
                     }
                     else
@@ -51,7 +51,7 @@ namespace TALRORO.APILibrary.API
                 else
                 {
                     result.Result = false;
-                    fRet.Description = DictUtil.GetResource("API.ServerUnknowError");
+                    result.Description = DictUtil.GetResource("API.ServerUnknowError");
                 }
             }
             else

@@ -38,7 +38,7 @@ namespace TALRORO.APILibrary.API
                     if (str != "0")
                     {
                         fRet.Result = false;
-                        fRet.Description = DictUtil.GetResource("API.NotLogOn");
+                        result.Description = DictUtil.GetResource("API.NotLogOn");
                     }
                     else if (this.mapResults.Count <= 3)
                     {

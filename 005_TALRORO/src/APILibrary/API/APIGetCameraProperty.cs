@@ -52,19 +52,19 @@ namespace TALRORO.APILibrary.API
                         fRet.Result = false;
                         if (strStatus == "1")
                         {
-                            fRet.Description = DictUtil.GetResource("API.LogonFailed");
+                            res.Description = DictUtil.GetResource("API.LogonFailed");
                         }
                         else if (strStatus == "2")
                         {
-                            fRet.Description = DictUtil.GetResource("API.NoCameraPath");
+                            res.Description = DictUtil.GetResource("API.NoCameraPath");
                         }
                         else if (strStatus == "3")
                         {
-                            fRet.Description = DictUtil.GetResource("API.Permission");
+                            res.Description = DictUtil.GetResource("API.Permission");
                         }
                         else if (strStatus == "4")
                         {
-                            fRet.Description = DictUtil.GetResource("API.NoCamera");
+                            res.Description = DictUtil.GetResource("API.NoCamera");
                         }
                     }
                     else
@@ -75,7 +75,7 @@ namespace TALRORO.APILibrary.API
                 else
                 {
                     res.Result = false;
-                    fRet.Description = DictUtil.GetResource("API.ServerUnknowError");
+                    res.Description = DictUtil.GetResource("API.ServerUnknowError");
                 }
 
             }

@@ -56,7 +56,7 @@ namespace TALRORO.APILibrary.API
             }
             if(LastModifyTimeUTC != DateTime.MinValue)
             {
-                strParams = strParams + "&lastModifyTimeInUTC=" + this.LastModifyTimeUTC.ToString("MM/dd/yyyy HH:mm:ss");
+                strParams = strParams + "&lastModifyTimeInUTC=" + UriUtil.EscapeDataString(this.LastModifyTimeUTC.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
             }
             strParams = strParams + "&wellanozip=true&Base64Encode=false";
             dtReqStart = DateTime.Now;
@@ -196,7 +196,8 @@ namespace TALRORO.APILibrary.API
                     }
                     finally
                     {
-                        list.Add(item);
+                        if (item.ObjName != null)
+                            list.Add(item);
                     }
                 }
             }
@@ -220,7 +221,11 @@ namespace TALRORO.APILibrary.API
             origiStream = _origiStream;
         }
         public Stream GetStream() {
-            if (origiStream.Read(header, 0, header.Length) == 2)
+            int headerLen = origiStream.Read(header, 0, header.Length);
+            if (headerLen == 1)
+                headerLen += origiStream.Read(header, 1, 1);
+            System.Array.Resize(ref header, headerLen);
+            if (headerLen == 2)
             { 
                 if(header[0] == 0x1f && header[1] == 0x8b)
                 { 

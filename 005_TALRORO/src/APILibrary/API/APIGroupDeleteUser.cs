@@ -21,7 +21,7 @@ namespace TALRORO.APILibrary.API
         public override void SendRequestToServer()
         {
             string url = GetBaseUrlWithSessionID(APIURLsPool.API_Group_DeleteUsers);
-            string paramter = "reallydelete=true&email=" + mUsername;
+            string paramter = "reallydelete=true&email=" + UriUtil.EscapeDataString(mUsername);
             BeginSendRequest(url, paramter);
         }
 

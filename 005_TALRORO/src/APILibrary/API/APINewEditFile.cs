@@ -21,7 +21,7 @@ namespace TALRORO.APILibrary.API
         public override void SendRequestToServer()
         {
             string str = base.GetBaseUrlWithSessionID(APIURLsPool.API_NewEditFile, false);
-            string str2 = string.Format("filePath={0}&fileName={1}&fileDescr={2}&fileCaption={3}&modifytime={4}&createtime={5}&overwrite={6}", new object[] { Uri.EscapeDataString(this.editObj.ObjPath), Uri.EscapeDataString(this.NewName), this.editObj.ObjDescr, this.editObj.ObjCaption,
+            string str2 = string.Format("filePath={0}&fileName={1}&fileDescr={2}&fileCaption={3}&modifytime={4}&createtime={5}&overwrite={6}", new object[] { Uri.EscapeDataString(this.editObj.ObjPath), Uri.EscapeDataString(this.NewName), UriUtil.EscapeDataString(this.editObj.ObjDescr), UriUtil.EscapeDataString(this.editObj.ObjCaption),
             StringUtil.DateToStringUSFormat(this.editObj.ModifyTime.ToUniversalTime()),
             "", this.sOverwrite});
             base.BeginSendRequest(str + "&" + str2, "", null, null, null, "");

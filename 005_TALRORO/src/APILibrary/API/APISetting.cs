@@ -41,7 +41,7 @@ namespace TALRORO.APILibrary.API
             }
             else
             {
-                fRet.Description = DictUtil.GetResource("API.Network.Error");
+                fResult.Description = DictUtil.GetResource("API.Network.Error");
             }
 
             if (ActionCallback != null)

@@ -36,8 +36,9 @@ namespace TALRORO.APILibrary.API
         {
             string strUrl = GetBaseUrlWithSessionID(APIURLsPool.API_Share) + "&";
             string strUrlPara = string.Format(
-                "folderID={0}&shareName={1}&shareDescr={2}&sharepassword={3}&searchable={4}&isShareToAllMembers={5}&users={6}&shareToGroup={7}&SendChgNotification{8}"
-                , FolderID
+                "folderID={0}&shareName={1}&shareDescr={2}&sharepassword={3}&searchable={4}&isShareToAllMembers={5}&users={6}&shareToGroup={7}&SendChgNotification={8}"
+                , FolderID, UriUtil.EscapeDataString(ShareName), UriUtil.EscapeDataString(ShareDescription), UriUtil.EscapeDataString(SharePassword), PermissionID
+                , UriUtil.EscapeDataString(IsShareToAllMembers), UriUtil.EscapeDataString(Users), UriUtil.EscapeDataString(ShareToGroup), UriUtil.EscapeDataString(SendChgNotification)
                 );
             BeginSendRequest(strUrl + strUrlPara, "", null, null, null);
         }

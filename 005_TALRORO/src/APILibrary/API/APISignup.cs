@@ -70,7 +70,7 @@ namespace TALRORO.APILibrary.API
             }
             else
             {
-                fres.Description = DictUtil.GetResource("API.NotLogOn");
+                fres.Description = DictUtil.GetResource("API.NoNeedConfirm");
                 if (string.IsNullOrEmpty(fres.Description))
                 {
                     fres.Description = "NoNeedConfirm";

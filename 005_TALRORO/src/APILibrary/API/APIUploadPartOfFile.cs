@@ -58,6 +58,7 @@ namespace TALRORO.APILibrary.API
             mFiles = files;
             mFuncUpdateProgress = funcProgress;
             overwrite = isOverwrite;
+            ReqCancellation = reqCancellation;
             cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(reqCancellation);
 
             UploadFileInfo file0 = mFiles[0];
@@ -198,7 +199,7 @@ namespace TALRORO.APILibrary.API
                                     }
 
                                     if (minBlock)
-                                        uploadedPos = uploadPart.Offset + blockLen;
+                                        uploadedPos = uploadPart.Offset + uploadPart.UncompressedContentLength;
                                 }
                                 LogUtil.LogInfo(string.Format("Upload Block; minBlock={0} --- ", minBlock) + 
                                                 string.Format("uploadedPos={0}, ", uploadedPos) +
@@ -224,7 +225,7 @@ namespace TALRORO.APILibrary.API
                                     fRet = fRetUpload;
                                 }
 
-                                if (fRet != null && fRet.status != (int)EnumFMErrorCode.UploadedFileChanged)
+                                if (fRet != null && fRet.status != (int)EnumFMErrorCode.UploadedFileChanged && (!stopped || !fRetUpload.Result))
                                     fRet = fRetUpload;
                             }
 
@@ -320,6 +321,11 @@ namespace TALRORO.APILibrary.API
                 catch (OperationCanceledException e)
                 {
                     LogUtil.LogInfo(e.Message + " --- " + e.StackTrace);
+                    fRet = new FuncResult<long>() { Description = e.Message };
+                }
+                if (!string.IsNullOrEmpty(errMsg))
+                {
+                    fRet = new FuncResult<long>() { Description = errMsg };
                 }
                 if (fRet == null)
                 {
@@ -505,7 +511,7 @@ namespace TALRORO.APILibrary.API
                         long progressOffset = file0.FileStreamReader.Position;
                         if (fileUploadProgress != null)
                         {
-                            fileUploadProgress(new ProgressInfo() { DoneSize = -1 * progressOffset });
+                            fileUploadProgress(new ProgressInfo() { DoneSize = -1 * progressOffset, DoneThisTime = -1 * progressOffset });
                         }
 
                         file0.FileStreamReader.Seek(0, SeekOrigin.Begin);
@@ -605,7 +611,6 @@ namespace TALRORO.APILibrary.API
                 }
             }
 
-            uploadThdCount = 0;
             return true;
         }
         
@@ -624,7 +629,7 @@ namespace TALRORO.APILibrary.API
             isPrepareThreadActive = false;
             isUploadThreadActive = false;
             this.finishedReading = false;
-            this.cancellationSource = new CancellationTokenSource();
+            this.cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(ReqCancellation);
 
             this.SendRequestToServer();
             return true;
@@ -636,8 +641,7 @@ namespace TALRORO.APILibrary.API
         public bool Restart()
         {
             this.uploadedPos = 0;
-            this.Start();
-            return true;
+            return this.Start();
         }
         #endregion
     }

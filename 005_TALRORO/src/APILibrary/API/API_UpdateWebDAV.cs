@@ -58,12 +58,12 @@ namespace TALRORO.APILibrary.API
                 else
                 {
                     fRet.Result = false;
-                    fRet.Description = DictUtil.GetResource("API.ServerUnknowError");
+                    fResult.Description = DictUtil.GetResource("API.ServerUnknowError");
                 }
             }
             else
             {
-                fRet.Description = DictUtil.GetResource("API.Network.Error");
+                fResult.Description = DictUtil.GetResource("API.Network.Error");
             }
 
             if (ActionCallback != null)

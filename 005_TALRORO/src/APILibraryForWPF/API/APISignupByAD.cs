@@ -1,4 +1,5 @@
 using TALRORO.APILibrary.API;
+using TALRORO.Common.Util;
 
 namespace APILibraryForWPF.API
 {
@@ -18,7 +19,7 @@ namespace APILibraryForWPF.API
         public override void SendRequestToServer()
         {
             string _url = GetBaseUrlWithSessionID(APIURLsPool.API_CreatNewUser);
-            string _body = string.Format("username={0}&password={1}&email={2}&firstname={3}&lastname={4}&source=ADAgent", username, password, EmailAddress, _firstname, _lastname);
+            string _body = string.Format("username={0}&password={1}&email={2}&firstname={3}&lastname={4}&source=ADAgent", UriUtil.EscapeDataString(username, password, EmailAddress, _firstname, _lastname));
             BeginSendRequest(_url, _body);
         }
     }

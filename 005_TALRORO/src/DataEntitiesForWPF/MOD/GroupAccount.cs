@@ -43,7 +43,10 @@ namespace DataEntitiesForWPF.MOD
             }
             set
             {
-                SetProperty(ref totalDownloadBytes, value);
+                if (SetProperty(ref totalDownloadBytes, value))
+                {
+                    NotifyPropertyChange(strFormatedTotalDownloadBytes);
+                }
             }
         }
 
@@ -63,7 +66,10 @@ namespace DataEntitiesForWPF.MOD
             }
             set
             {
-                SetProperty(ref usedDownloadbtyes, value);
+                if (SetProperty(ref usedDownloadbtyes, value))
+                {
+                    NotifyPropertyChange(strFormatedUsedDownloadBytes);
+                }
             }
         }
 
@@ -107,7 +113,10 @@ namespace DataEntitiesForWPF.MOD
             }
             set
             {
-                SetProperty(ref totalspace, value);
+                if (SetProperty(ref totalspace, value))
+                {
+                    NotifyPropertyChange(strFormatedTotalSpace);
+                }
             }
         }
 
@@ -127,7 +136,10 @@ namespace DataEntitiesForWPF.MOD
             }
             set
             {
-                SetProperty(ref usedspace, value);
+                if (SetProperty(ref usedspace, value))
+                {
+                    NotifyPropertyChange(strFormatedUsedSpace);
+                }
             }
         }
 
@@ -147,7 +159,10 @@ namespace DataEntitiesForWPF.MOD
             }
             set
             {
-                SetProperty(ref filespace, value);
+                if (SetProperty(ref filespace, value))
+                {
+                    NotifyPropertyChange(strFormatedFileSpace);
+                }
             }
         }
 
@@ -167,7 +182,10 @@ namespace DataEntitiesForWPF.MOD
             }
             set
             {
-                SetProperty(ref messagespace, value);
+                if (SetProperty(ref messagespace, value))
+                {
+                    NotifyPropertyChange(strFormatedMessageSpace);
+                }
             }
         }
 

@@ -353,7 +353,10 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
             }
             set
             {
-                SetProperty<bool>(ref this.isAuthByAD, value);
+                if (SetProperty<bool>(ref this.isAuthByAD, value))
+                {
+                    NotifyPropertyChange("AuthIcon");
+                }
             }
         }
 
@@ -361,7 +364,10 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
         {
             set
             {
-                this.authIconPath = value;
+                if (SetProperty<string>(ref this.authIconPath, value))
+                {
+                    NotifyPropertyChange("AuthIcon");
+                }
             }
         }
 
@@ -413,7 +419,10 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
                 //账户是否失效
                 aduser.AccountDisabled = ((userAccountControl & ACCOUNTDISABLE) == ACCOUNTDISABLE);
                 //密码是否过期
-                aduser.PasswordExpired = ((userAccountControl & PASSWORD_EXPIRED) == PASSWORD_EXPIRED);
+                // The expired bit is computed by the directory, not stored in userAccountControl.
+                objUser.RefreshCache(new string[] { "msDS-User-Account-Control-Computed" });
+                int computedAccountControl = StringUtil.StrToInt(GetProperty(objUser, "msDS-User-Account-Control-Computed"), 0);
+                aduser.PasswordExpired = ((computedAccountControl & PASSWORD_EXPIRED) == PASSWORD_EXPIRED);
 
                 //登录次数
                 aduser.LoginCount = StringUtil.StrToInt(GetProperty(objUser, "logonCount"), 0);

@@ -58,7 +58,10 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
             get { return _Cash; }
             set
             {
-                SetProperty(ref _Cash, value, "Cash");
+                if (SetProperty(ref _Cash, value, "Cash"))
+                {
+                    NotifyPropertyChange("FormatedCash");
+                }
             }
         }
 

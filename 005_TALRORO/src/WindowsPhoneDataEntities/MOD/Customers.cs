@@ -193,7 +193,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
         {
             get
             {
-                if (this.cellPhoneNumber != "")
+                if (!string.IsNullOrEmpty(this.cellPhoneNumber))
                 {
                     return this.cellPhoneNumber;
                 }

@@ -68,7 +68,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
         {
             set
             {
-                SetProperty<int>(ref this.deepIndex, value, strDeepIndex );
+                SetProperty<int>(ref this.deepIndex, value);
                 NotifyPropertyChange( strImageIcon );
             }
             get { return this.deepIndex; }

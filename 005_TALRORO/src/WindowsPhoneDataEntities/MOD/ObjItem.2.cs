@@ -506,7 +506,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
 
         public int GetHashCode(ObjItemBase obj)
         {
-            return obj.GetHashCode();
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(obj.ObjName);
         }
 
         #endregion
@@ -523,7 +523,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
 
         public int GetHashCode(ObjItemBase obj)
         {
-            return obj.GetHashCode();
+            return obj.ObjID.GetHashCode();
         }
 
         #endregion

@@ -89,7 +89,8 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
 
             float weight = 0.4f;
 
-            foreach (var x in conSpeed)
+            // newest sample first, so it gets the highest weight
+            foreach (var x in System.Linq.Enumerable.Reverse(conSpeed))
             {
                 var factor = baseF * weight;
                 totalSpeed += x * factor;

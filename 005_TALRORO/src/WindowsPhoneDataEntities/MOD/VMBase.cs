@@ -129,9 +129,10 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
         {
             // The flag is set before Loaded is raised, so handlers already see IsLoaded as true.
             isLoaded = true;
-            if (loaded != null)
+            EventHandler handler = loaded;
+            if (handler != null)
             {
-                loaded(this, new EventArgs());
+                handler(this, new EventArgs());
             }
         }
 
@@ -167,9 +168,10 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
         /// </summary>
         public virtual void SaveData()
         {
-            if (saved != null)
+            EventHandler handler = saved;
+            if (handler != null)
             {
-                saved(this, new EventArgs());
+                handler(this, new EventArgs());
             }
         }
     }

@@ -366,10 +366,6 @@ namespace TALRORO.APILibrary.API
                     requestStream.Flush();
                 }
             }
-            catch (Exception)
-            {
-                throw;
-            }
             finally
             {
                 if (requestStream != null)

@@ -46,7 +46,7 @@ namespace Tests
 
         private void StartService()
         {
-            service = CloudFixture.StartProgram(Path.Combine("002_ADAgentService", "src"), "ADAgentService.exe", "-t", new BlockingCollection<string>());
+            service = CloudFixture.StartProgram(Path.Combine("src", "ADAgentService"), "ADAgentService.exe", "-t", new BlockingCollection<string>());
             cloud.WaitFor("# connected");
         }
 
@@ -166,7 +166,7 @@ namespace Tests
         [Fact]
         public void MonoServiceStartsTheServiceAndOnStopEndsIt()
         {
-            string exe = Path.Combine(CloudFixture.RepositoryRoot, "002_ADAgentService", "src", "bin",
+            string exe = Path.Combine(CloudFixture.RepositoryRoot, "src", "ADAgentService", "bin",
                 CloudFixture.TestsDirectory.Contains("Release") ? "Release" : "Debug", "net48", "ADAgentService.exe");
             string lockFile = Path.Combine(Path.GetTempPath(), "adagent-" + Guid.NewGuid() + ".lock");
             Process.Start("mono-service", "-l:" + lockFile + " \"" + Path.GetFullPath(exe) + "\"").WaitForExit();

@@ -19,7 +19,7 @@ mkdir -p tests/bin/runner
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 cp -r "$packages/xunit.runner.console/2.9.3/tools/net472/." tests/bin/runner/
 keep_threads_alive tests/bin/runner/xunit.console.exe.config
-keep_threads_alive 002_ADAgentService/src/bin/Release/net48/ADAgentService.exe.config
+keep_threads_alive src/ADAgentService/bin/Release/net48/ADAgentService.exe.config
 runner=tests/bin/runner/xunit.console.exe
 set +e
 mono "$runner" tests/bin/Release/net48/Tests.dll -noappdomain -xml tests/bin/results.xml

@@ -174,7 +174,7 @@ namespace Tests
             Assert.Equal(24 * GB, config.MaxDownloadBytes);
             Assert.False(config.IsAutoCreateSubUser);
             Assert.True(config.IsAutoChangeServicePassword);
-            Assert.False(config.CacheCredentail);
+            Assert.False(config.CacheCredential);
         }
 
         [Fact]

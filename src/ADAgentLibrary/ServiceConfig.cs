@@ -37,7 +37,7 @@ namespace TALRORO.ADAgentLibrary
         public string Status { get; private set; }
         public bool IsAutoCreateSubUser { get; private set; }
         public bool IsAutoChangeServicePassword { get; private set; }
-        public bool CacheCredentail { get; private set; }
+        public bool CacheCredential { get; private set; }
         public long MaxSpace { get; private set; }
         public long MaxDownloadBytes { get; private set; }
 
@@ -54,7 +54,7 @@ namespace TALRORO.ADAgentLibrary
                 secrets = BitConverter.ToString(hash, 0, 8).Replace("-", "");
             }
             return string.Join("|", GroupUsername, DomainServer, DomainAdmin, Status, IsAutoCreateSubUser, IsAutoChangeServicePassword,
-                CacheCredentail, MaxSpace, MaxDownloadBytes, secrets);
+                CacheCredential, MaxSpace, MaxDownloadBytes, secrets);
         }
 
         private void Load()
@@ -68,7 +68,7 @@ namespace TALRORO.ADAgentLibrary
             Status = config.GetValue("ConfigHelper_Status");
             IsAutoCreateSubUser = StringUtil.StrToBool(config.GetValue("ConfigHelper_AutoCreateSubUser"), false);
             IsAutoChangeServicePassword = StringUtil.StrToBool(config.GetValue("ConfigHelper_AutoChangeServicePassword"), false);
-            CacheCredentail = StringUtil.StrToBool(config.GetValue("CacheCredentail"), false);
+            CacheCredential = StringUtil.StrToBool(config.GetValue("CacheCredentail"), false);
             ConfigHelper.GetDefaultSettings(out long maxSpace, out long maxDownloadBytes);
             MaxSpace = maxSpace;
             MaxDownloadBytes = maxDownloadBytes;

@@ -56,13 +56,12 @@ namespace ADAgentService
 
         private void SleepWithChecking(int maxSleep)
         {
-            int sleepMax = maxSleep;
             int currSleep = 0;
             while (!ServiceConfig.IsStopping)
             {
                 currSleep = currSleep + 50;
                 System.Threading.Thread.Sleep(50);
-                if (currSleep >= sleepMax)
+                if (currSleep >= maxSleep)
                     break;
             }
         }
@@ -77,7 +76,7 @@ namespace ADAgentService
                 {
                     svcConfig = new ServiceConfig(StartConnectionWhenConfigChanged);
                     LogUtil.LogInfo("The service started. Settings File Path:" + DictUtil.SettingsFilePath);
-                    StartConnectionWitLock(svcConfig);
+                    StartConnectionWithLock(svcConfig);
                 }
                 catch (Exception ex)
                 {
@@ -93,7 +92,7 @@ namespace ADAgentService
                     {
                         if (svcConnection == null)
                         {
-                            StartConnectionWitLock(svcConfig);
+                            StartConnectionWithLock(svcConfig);
                         }
                         else if (svcConnection.State == ConnectionState.Disconnected)
                         {
@@ -135,10 +134,10 @@ namespace ADAgentService
             if (svcConnection != null)
                 svcConnection.Stop();
 
-            StartConnectionWitLock(config);
+            StartConnectionWithLock(config);
         }
 
-        public void StartConnectionWitLock(ServiceConfig config)
+        public void StartConnectionWithLock(ServiceConfig config)
         {
             try
             {
@@ -155,7 +154,7 @@ namespace ADAgentService
                         return;
                     }
 
-                    StartSinglaRConn(config);
+                    StartSignalRConnection(config);
                 }
             }
             catch (Exception ex)
@@ -164,7 +163,7 @@ namespace ADAgentService
             }
         }
 
-        private void StartSinglaRConn(ServiceConfig config)
+        private void StartSignalRConnection(ServiceConfig config)
         {
             if (ServiceConfig.IsStopping)
             {
@@ -183,7 +182,7 @@ namespace ADAgentService
             //no changes, skip
             if (token == lastToken && svcConnection != null && svcConnection.State == ConnectionState.Connected)
             {
-                LogUtil.LogInfo("StartSinglaRConnection, skipped; token is same " + token + ", state is connected.");
+                LogUtil.LogInfo("StartSignalRConnection, skipped; token is same " + token + ", state is connected.");
                 return;
             }
 
@@ -243,9 +242,9 @@ namespace ADAgentService
             this.lastToken = token;
             LogUtil.LogInfo("SVCConnection is created.((" + " adauthurlbase=" + adauthurlbase + " Querystring=" + maskedQueryString + ")"
                 + " ThreadName=" + System.Threading.Thread.CurrentThread.Name + " ThreadID=" + System.Threading.Thread.CurrentThread.ManagedThreadId);
-            var smoothResult = task.Wait(TimeSpan.FromSeconds(60));
+            var started = task.Wait(TimeSpan.FromSeconds(60));
             this.lastDataReceiveTime = DateTime.Now;
-            LogUtil.LogInfo($"SVCConnection created, result={smoothResult}");
+            LogUtil.LogInfo($"SVCConnection created, result={started}");
 
         }
 
@@ -296,9 +295,6 @@ namespace ADAgentService
                 EnumResult status = EnumResult.OK;
                 String message = "";
                 String domainUserName = adMessage.GetValue("username");
-                String oldPassWd = adMessage.GetValue("oldPassword");
-                String newPassWd = adMessage.GetValue("newPassword");
-                String clientIP = adMessage.GetValue("clientIP");
                 String sourceConnID = adMessage.GetValue("connectionId");
 
 
@@ -327,7 +323,7 @@ namespace ADAgentService
 
                 if (searchResult != null)
                 {
-                    TALRORO.WindowsPhoneDataEntities.MOD.ADUser user = TALRORO.WindowsPhoneDataEntities.MOD.ADUser.GetADUserByRecord(searchResult.GetDirectoryEntry());
+                    ADUser user = ADUser.GetADUserByRecord(searchResult.GetDirectoryEntry());
 
                     adMessage.PutMsgValue("sAMAccountName", user.UserName);
                     adMessage.PutMsgValue("Email", user.Email);
@@ -364,7 +360,6 @@ namespace ADAgentService
                 String domainUserName = adMessage.GetValue("username");
                 String oldPassWd = adMessage.GetValue("oldPassword");
                 String newPassWd = adMessage.GetValue("newPassword");
-                String clientIP = adMessage.GetValue("clientIP");
                 String sourceConnID = adMessage.GetValue("connectionId");
 
                 try
@@ -461,7 +456,7 @@ namespace ADAgentService
                 {
                     LogUtil.LogError(ex);
                     status = EnumResult.Exception;
-                    descr = ex.Message + "";
+                    descr = ex.Message;
                 }
 
                 adMessage = new ADAuthMessage(STR_RESULTAUTH);
@@ -469,11 +464,11 @@ namespace ADAgentService
                 adMessage.PutMsgValue("destConnID", sourceConnID);
                 adMessage.PutMsgValue("status", ((Int32)status).ToString());
                 adMessage.PutMsgValue("descr", descr);
-                adMessage.PutMsgValue("CacheCredential", config.CacheCredentail.ToString());
+                adMessage.PutMsgValue("CacheCredential", config.CacheCredential.ToString());
 
                 String strMsg = adMessage.GetMessage();
                 this.svcConnection.Send(strMsg);
-                LogUtil.LogInfo("sent data: DomainUserName=" + domainUserName + " destConnID=" + sourceConnID + " status =" + status.ToString() + " descr=" + descr + " Command=" + command + " cachecredential=" + config.CacheCredentail.ToString());
+                LogUtil.LogInfo("sent data: DomainUserName=" + domainUserName + " destConnID=" + sourceConnID + " status =" + status.ToString() + " descr=" + descr + " Command=" + command + " cachecredential=" + config.CacheCredential.ToString());
             }
             catch (Exception ex)
             {
@@ -486,7 +481,7 @@ namespace ADAgentService
             lastToken = null;
             SleepWithChecking(1000 * second);
             LogUtil.LogInfo("The SVCConnection will restart.");
-            StartConnectionWitLock(config);
+            StartConnectionWithLock(config);
         }
 
         protected override void OnStop()

@@ -58,7 +58,7 @@ namespace TALRORO.ADAgentLibrary
         /// a later resize in normal state does not update these values.
         /// </summary>
         private double normalWidth;
-        private double normalHeigth;
+        private double normalHeight;
         /// <summary>
         /// Defaults to Normal, so a new window counts as not maximized until setMax runs.
         /// </summary>
@@ -81,7 +81,7 @@ namespace TALRORO.ADAgentLibrary
                 // ActualWidth and ActualHeight hold the laid-out size at this point, including a
                 // size produced by SizeToContent.
                 normalWidth = this.ActualWidth;   // 非最大化下的宽度
-                normalHeigth = this.ActualHeight;   // 非最大化下的高度
+                normalHeight = this.ActualHeight;   // 非最大化下的高度
             };
             this.Title = CustWindowBase.title;
             // CenterScreen applies only when the window is first shown; after a restore, setNormal
@@ -148,19 +148,19 @@ namespace TALRORO.ADAgentLibrary
         private void InitializeEvent()
         {
             // 定义控制模板实例
-            ControlTemplate tmp = (ControlTemplate)Application.Current.Resources["BaseWindowControlTemplate"];
+            ControlTemplate template = (ControlTemplate)Application.Current.Resources["BaseWindowControlTemplate"];
             // 标题
-            Border borderTitle = ((Border)tmp.FindName("borderTitle", this));
+            Border borderTitle = ((Border)template.FindName("borderTitle", this));
             // 关闭按钮
-            Button btnClose = ((Button)tmp.FindName("btnClose", this));
+            Button btnClose = ((Button)template.FindName("btnClose", this));
             // 最大化按钮
-            Button btnMax = ((Button)tmp.FindName("btnMax", this));
+            Button btnMax = ((Button)template.FindName("btnMax", this));
             // 最小化按钮
-            Button btnMin = ((Button)tmp.FindName("btnMin", this));
+            Button btnMin = ((Button)template.FindName("btnMin", this));
             // YesButton
-            this.YesButton = ((Button)tmp.FindName("btnYes", this));
+            this.YesButton = ((Button)template.FindName("btnYes", this));
             // NoButton
-            this.NoButton = ((Button)tmp.FindName("btnNo", this));
+            this.NoButton = ((Button)template.FindName("btnNo", this));
 
             // 最小化事件
             btnMin.Click += (e, a) =>
@@ -180,12 +180,10 @@ namespace TALRORO.ADAgentLibrary
                 // Closing event can also cancel.
                 var cea = new CancelEventArgs();
                 closeButtonClosingHandler?.Invoke(this, cea);
-                if (true != cea.Cancel)
+                if (!cea.Cancel)
                 {
                     this.Close();
                 }
-
-                return;
             };
 
             // 标题的移动事件
@@ -244,7 +242,7 @@ namespace TALRORO.ADAgentLibrary
         {
             // Restores the size captured at Loaded.
             this.Width = normalWidth; // 之前内存中读出的宽度
-            this.Height = normalHeigth; // 之前内存中读出的高度
+            this.Height = normalHeight; // 之前内存中读出的高度
 
             // 从最大状态换成正常状态
             windowsBaseState = WindowsBaseState.Normal;
@@ -393,7 +391,7 @@ namespace TALRORO.ADAgentLibrary
             {
                 // true maps to WidthAndHeight and false to Manual; the window's SizeToContent is
                 // set before the flag is stored.
-                this.SizeToContent = value == true ? SizeToContent.WidthAndHeight : SizeToContent.Manual;
+                this.SizeToContent = value ? SizeToContent.WidthAndHeight : SizeToContent.Manual;
                 _allowSizeToContent = value;
             }
 

@@ -193,7 +193,7 @@ namespace TALRORO.ADAgent.Windows
             try
             {
                 // Any height change sets the navigator's page size to 1000;
-                // pageNavigate_PageSizeProperyChanged_1 rebuilds the page when the navigator
+                // pageNavigate_PageSizePropertyChanged rebuilds the page when the navigator
                 // reports a size change.
                 if (e.HeightChanged)
                 {
@@ -1001,7 +1001,7 @@ namespace TALRORO.ADAgent.Windows
             getCurrentPageData();
         }
 
-        private void pageNavigate_PageSizeProperyChanged_1(object sender, DependencyPropertyChangedEventArgs e)
+        private void pageNavigate_PageSizePropertyChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             getCurrentPageData();
         }

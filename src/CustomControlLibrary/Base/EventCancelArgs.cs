@@ -2,7 +2,7 @@ using System;
 
 namespace TALRORO.ControlLibrary.Base
 {
-    public delegate void EventCancelHanlder(object sender, EventCancelArgs e);
+    public delegate void EventCancelHandler(object sender, EventCancelArgs e);
     public class EventCancelArgs:EventArgs
     {
         private bool cancel = false;

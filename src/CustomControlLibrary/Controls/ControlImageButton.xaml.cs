@@ -19,7 +19,7 @@ namespace TALRORO.ControlLibrary.Controls
         public ControlImageButton()
         {
             InitializeComponent();
-            this.TouchUp += new EventHandler<TouchEventArgs>(UserControl_Tap_1);
+            this.TouchUp += new EventHandler<TouchEventArgs>(UserControl_Tap);
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UserControl_Tap_1(object sender, TouchEventArgs e)
+        private void UserControl_Tap(object sender, TouchEventArgs e)
         {
             Recover();
         }
@@ -37,7 +37,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UserControl_Hold_1(object sender, TouchEventArgs e)
+        private void UserControl_Hold(object sender, TouchEventArgs e)
         {
             image.Opacity = 0.8;
         }
@@ -47,7 +47,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UserControl_MouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
+        private void UserControl_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             onmousedown();
         }
@@ -57,7 +57,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UserControl_MouseLeftButtonUp_1(object sender, MouseButtonEventArgs e)
+        private void UserControl_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             onmouseUpLeave();
         }
@@ -67,7 +67,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UserControl_MouseLeave_1(object sender, MouseEventArgs e)
+        private void UserControl_MouseLeave(object sender, MouseEventArgs e)
         {
             onmouseUpLeave();
         }
@@ -77,7 +77,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UserControl_MouseEnter_1(object sender, MouseEventArgs e)
+        private void UserControl_MouseEnter(object sender, MouseEventArgs e)
         {
             onmouseEnter();
         }

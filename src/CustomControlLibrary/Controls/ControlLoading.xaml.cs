@@ -25,13 +25,13 @@ namespace TALRORO.ControlLibrary.Controls
         public ControlLoading()
         {
             InitializeComponent();
-            Inital();
+            Initialize();
             this.IsVisibleChanged += new DependencyPropertyChangedEventHandler(ControlLoading_IsVisibleChanged);
         }
 
         void ControlLoading_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (((bool)e.NewValue) == true)
+            if ((bool)e.NewValue)
             {
                 Start();
             }
@@ -46,7 +46,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void MyUserControl_Loaded_1(object sender, RoutedEventArgs e)
+        private void MyUserControl_Loaded(object sender, RoutedEventArgs e)
         {
             onloaded();
         }
@@ -56,9 +56,9 @@ namespace TALRORO.ControlLibrary.Controls
             base.OnVisualParentChanged(oldParent);
         }
 
-        private void Inital()
+        private void Initialize()
         {
-            image.Style = StyleResource.ImageCenterNoneStyle as Style;
+            image.Style = StyleResource.ImageCenterNoneStyle;
             this.Visibility = Visibility.Collapsed;
             animation = new DoubleAnimation()
             {
@@ -98,8 +98,7 @@ namespace TALRORO.ControlLibrary.Controls
         public void Start()
         {
             this.Visibility = Visibility.Visible;
-            double i = (double)image.RenderTransform.GetAnimationBaseValue(RotateTransform.AngleProperty);
-            if (isLoading == false)
+            if (!isLoading)
             {
                 image.RenderTransform.BeginAnimation(RotateTransform.AngleProperty, animation);
             }

@@ -7,10 +7,6 @@ using System.Windows.Media.Animation;
 
 namespace TALRORO.ControlLibrary.Controls
 {
-    using System.Windows;
-
-    using TALRORO.Common.Util;
-
     /// <summary>
     ///     分页控件
     /// </summary>
@@ -19,7 +15,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// <summary>
         ///     每页显示数量依赖属性
         /// </summary>
-        public static readonly DependencyProperty _pageSizeProperty = DependencyProperty.Register(
+        public static readonly DependencyProperty PageSizeProperty = DependencyProperty.Register(
             "PageSize", 
             typeof(uint), 
             typeof(ControlPageNavigate), 
@@ -28,7 +24,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// <summary>
         ///     总数量依赖属性
         /// </summary>
-        public static readonly DependencyProperty _totalCountProperty = DependencyProperty.Register(
+        public static readonly DependencyProperty TotalCountProperty = DependencyProperty.Register(
             "TotalCount", 
             typeof(uint), 
             typeof(ControlPageNavigate), 
@@ -37,7 +33,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// <summary>
         ///     当前页依赖属性
         /// </summary>
-        public static readonly DependencyProperty _currentIndexProperty = DependencyProperty.Register(
+        public static readonly DependencyProperty CurrentIndexProperty = DependencyProperty.Register(
             "CurrentIndex", 
             typeof(uint), 
             typeof(ControlPageNavigate), 
@@ -78,12 +74,12 @@ namespace TALRORO.ControlLibrary.Controls
         {
             get
             {
-                return (uint)this.GetValue(_pageSizeProperty);
+                return (uint)this.GetValue(PageSizeProperty);
             }
 
             set
             {
-                this.SetValue(_pageSizeProperty, value);
+                this.SetValue(PageSizeProperty, value);
             }
         }
 
@@ -108,12 +104,12 @@ namespace TALRORO.ControlLibrary.Controls
         {
             get
             {
-                return (uint)this.GetValue(_totalCountProperty);
+                return (uint)this.GetValue(TotalCountProperty);
             }
 
             set
             {
-                this.SetValue(_totalCountProperty, value);
+                this.SetValue(TotalCountProperty, value);
             }
         }
 
@@ -143,12 +139,12 @@ namespace TALRORO.ControlLibrary.Controls
         {
             get
             {
-                return (uint)this.GetValue(_currentIndexProperty);
+                return (uint)this.GetValue(CurrentIndexProperty);
             }
 
             set
             {
-                this.SetValue(_currentIndexProperty, value);
+                this.SetValue(CurrentIndexProperty, value);
             }
         }
 
@@ -181,7 +177,7 @@ namespace TALRORO.ControlLibrary.Controls
                 this._pagesize = 1;
             }
 
-            uint tmpMod = this._totalcount % this._pagesize == 0 ? 0u : (uint)1;
+            uint tmpMod = this._totalcount % this._pagesize == 0 ? 0u : 1u;
 
             this._pagecount = (this._totalcount / this._pagesize) + tmpMod;
 
@@ -246,7 +242,7 @@ namespace TALRORO.ControlLibrary.Controls
                 {
                     this.CurrentIndexPropertyChanged(
                         this,
-                        new DependencyPropertyChangedEventArgs(_currentIndexProperty, oldindex, index));
+                        new DependencyPropertyChangedEventArgs(CurrentIndexProperty, oldindex, index));
                 }
 
                 ischanged = true;
@@ -254,7 +250,7 @@ namespace TALRORO.ControlLibrary.Controls
 
             btnNext.IsEnabled = true;
             btnLast.IsEnabled = true;
-            btnPreview.IsEnabled = true;
+            btnPrevious.IsEnabled = true;
             btnFirst.IsEnabled = true;
 
             // 如果当前页小于等于1
@@ -264,7 +260,7 @@ namespace TALRORO.ControlLibrary.Controls
                 this.btnFirst.IsEnabled = false;
 
                 // 上一按钮不可用
-                this.btnPreview.IsEnabled = false;
+                this.btnPrevious.IsEnabled = false;
             }
 
             // 如果当前页等于总页数
@@ -286,7 +282,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// <summary>
         /// 页大小改变事件
         /// </summary>
-        public event DependencyPropertyChangedEventHandler PageSizeProperyChanged;
+        public event DependencyPropertyChangedEventHandler PageSizePropertyChanged;
 
         /// <summary>
         /// 页大小改变
@@ -314,11 +310,11 @@ namespace TALRORO.ControlLibrary.Controls
 
                 this.calculate();
 
-                if (this.PageSizeProperyChanged != null)
+                if (this.PageSizePropertyChanged != null)
                 {
-                    this.PageSizeProperyChanged(
+                    this.PageSizePropertyChanged(
                         this, 
-                        new DependencyPropertyChangedEventArgs(_pageSizeProperty, oldSize, sizevalue));
+                        new DependencyPropertyChangedEventArgs(PageSizeProperty, oldSize, sizevalue));
                 }
 
                 return true;
@@ -357,7 +353,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// <param name="e">
         /// The KeyEventArgs.
         /// </param>
-        private void txtCurrentIndex_KeyUp_1(object sender, KeyEventArgs e)
+        private void txtCurrentIndex_KeyUp(object sender, KeyEventArgs e)
         {
             // 如果TextBox文本去掉开始与结束的空格等于空白
             if (this.txtCurrentIndex.Text.Trim() == string.Empty)
@@ -374,7 +370,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// </summary>
         /// <param name="sender">事件源</param>
         /// <param name="e">路由事件数据</param>
-        private void btnFirst_Click_1(object sender, RoutedEventArgs e)
+        private void btnFirst_Click(object sender, RoutedEventArgs e)
         {
             this.ChangeCurrentIndex(1);
         }
@@ -388,7 +384,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// <param name="e">
         /// The e.
         /// </param>
-        private void btnPreview_Click_1(object sender, RoutedEventArgs e)
+        private void btnPrevious_Click_1(object sender, RoutedEventArgs e)
         {
             this.ChangeCurrentIndex(this._currentindex - 1);
         }
@@ -402,7 +398,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// <param name="e">
         /// The e.
         /// </param>
-        private void btnNext_Click_1(object sender, RoutedEventArgs e)
+        private void btnNext_Click(object sender, RoutedEventArgs e)
         {
             this.ChangeCurrentIndex(this._currentindex + 1);
         }
@@ -416,7 +412,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// <param name="e">
         /// The e.
         /// </param>
-        private void btnLast_Click_1(object sender, RoutedEventArgs e)
+        private void btnLast_Click(object sender, RoutedEventArgs e)
         {
             this.ChangeCurrentIndex(this._pagecount);
         }

@@ -6,10 +6,6 @@ using System.Windows.Media.Animation;
 
 namespace TALRORO.ControlLibrary.Controls
 {
-    using System.Windows;
-
-    using TALRORO.Common.Util;
-
     /// <summary>
     ///     基础图片按钮
     /// </summary>
@@ -78,7 +74,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// </summary>
         /// <param name="sender"> The sender. </param>
         /// <param name="e"> The e. </param>
-        private void image_MouseEnter_1(object sender, MouseEventArgs e)
+        private void image_MouseEnter(object sender, MouseEventArgs e)
         {
             this.onmouseEnter();
         }
@@ -88,7 +84,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// </summary>
         /// <param name="sender"> The sender. </param>
         /// <param name="e"> The e. </param>
-        private void image_MouseLeave_1(object sender, MouseEventArgs e)
+        private void image_MouseLeave(object sender, MouseEventArgs e)
         {
             this.onmouseUpLeave();
         }
@@ -222,11 +218,11 @@ namespace TALRORO.ControlLibrary.Controls
         /// <summary>
         /// 设置选中按钮的图片
         /// </summary>
-        /// <param name="bselected"> The bselected. </param>
-        private void setSelectedImage(bool bselected)
+        /// <param name="selected"> The selected. </param>
+        private void setSelectedImage(bool selected)
         {
             // 设置选中
-            this.isSelected = bselected;
+            this.isSelected = selected;
             if (this.isSelected)
             {
                 if (this.pressedImage != null)

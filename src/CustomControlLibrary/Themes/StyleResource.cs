@@ -18,15 +18,14 @@ namespace TALRORO.ControlLibrary.Themes
             try
             {
                 _resdict = new ResourceDictionary();
-                ResourceDictionary dic1 = new ResourceDictionary();
-                dic1.Source = new Uri("/CustomControlLibrary;component/Themes/Generic.xaml", UriKind.Relative);
-                _resdict.MergedDictionaries.Add(dic1);
+                ResourceDictionary genericDictionary = new ResourceDictionary();
+                genericDictionary.Source = new Uri("/CustomControlLibrary;component/Themes/Generic.xaml", UriKind.Relative);
+                _resdict.MergedDictionaries.Add(genericDictionary);
 
-                ResourceDictionary dic2 = new ResourceDictionary();
-                dic2.Source = new Uri("/CustomControlLibrary;component/Themes/WPF.xaml", UriKind.Relative);
-                _resdict.MergedDictionaries.Add(dic2);
+                ResourceDictionary wpfDictionary = new ResourceDictionary();
+                wpfDictionary.Source = new Uri("/CustomControlLibrary;component/Themes/WPF.xaml", UriKind.Relative);
+                _resdict.MergedDictionaries.Add(wpfDictionary);
 
-                int count = _resdict.Keys.Count;
             }
             catch (Exception ex)
             {

@@ -52,7 +52,7 @@ namespace TALRORO.ADAgent.Resource
         public static string DeleteWarning = "Delete the selected users from the group account?";
         public static string SelectRemind = "Please select at least one user.";
         public static string BtnEnableSSO = "Enable SSO";
-        public static string BtbDisableSSO = "Disable SSO";
+        public static string BtnDisableSSO = "Disable SSO";
         public static string ImportSuccess = "Import succeeded. The selected {0} can now sign in as{2} group member with {1} Active Directory password.";
         public static string ImportWithoutSSOSuccess = "Import succeeded. The selected {0} can now sign in as{2} group member with {1} new password.";
         public static string EnableSSOSuccess = "Single sign-on is enabled. The selected {0} now sign in with {1} Active Directory password.";

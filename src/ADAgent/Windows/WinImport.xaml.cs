@@ -194,7 +194,7 @@ namespace TALRORO.ADAgent.Windows
             }
         }
 
-        private void CustWindowBase_Loaded_1(object sender, RoutedEventArgs e)
+        private void CustWindowBase_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -615,7 +615,7 @@ namespace TALRORO.ADAgent.Windows
             return true;
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void ButtonCancel_Click(object sender, RoutedEventArgs e)
         {
             this.DialogResult = false;
             this.Close();

@@ -120,7 +120,7 @@ namespace TALRORO.ADAgent.Windows
             }
         }
         
-        private void CustWindowBase_Loaded_1(object sender, RoutedEventArgs e)
+        private void CustWindowBase_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -193,7 +193,7 @@ namespace TALRORO.ADAgent.Windows
             (spHeader.Children[tabIndex] as ControlTabHeaderButton).IsSelected = true;
         }
 
-        private void ControlTabHeaderButton_Selected_1(object sender, EventArgs e)
+        private void ControlTabHeaderButton_Selected(object sender, EventArgs e)
         {
             try
             {
@@ -235,7 +235,7 @@ namespace TALRORO.ADAgent.Windows
                 {
                     gridSettings.DataContext = StaticView.VmDefaultSettings;
                     // numSpace is assigned first so that the next line overrides any download
-                    // value that numSpace_ValueChanged_1 derives from it. Swapping the two lines
+                    // value that numSpace_ValueChanged derives from it. Swapping the two lines
                     // would replace the saved download limit with four times the space.
                     numSpace.Value = StaticView.VmDefaultSettings.DefaultMaxSpace;
 
@@ -277,7 +277,7 @@ namespace TALRORO.ADAgent.Windows
             }
         }
 
-        private void numSpace_ValueChanged_1(object sender, RoutedPropertyChangedEventArgs<long> e)
+        private void numSpace_ValueChanged(object sender, RoutedPropertyChangedEventArgs<long> e)
         {
             // Keeps the download limit at four times the space limit whenever space changes; for
             // example, a space of 10 sets download bytes to 40.
@@ -691,13 +691,13 @@ namespace TALRORO.ADAgent.Windows
         {
             // Both domain troubleshooting buttons do the same thing. The direct call shows the
             // domain server grid, and setTable marks its header (position 2, Tag 2) as selected.
-            ControlTabHeaderButton_Selected_1(ctbTabDomainServer, null);
+            ControlTabHeaderButton_Selected(ctbTabDomainServer, null);
             setTable(2);
         }
 
         private void btnADDomainCheck_Click(object sender, RoutedEventArgs e)
         {
-            ControlTabHeaderButton_Selected_1(ctbTabDomainServer, null);
+            ControlTabHeaderButton_Selected(ctbTabDomainServer, null);
             setTable(2);
         }
 

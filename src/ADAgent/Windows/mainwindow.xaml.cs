@@ -89,7 +89,7 @@ namespace TALRORO.ADAgent.Windows
                 btnImport,
                 btnImportNoSSO,
                 btnAllocate,
-                btnEableSSO,
+                btnEnableSSO,
                 btnDelete
             };
 
@@ -104,7 +104,7 @@ namespace TALRORO.ADAgent.Windows
             _timer.Tick += timer_Tick;
         }
 
-        private void CustWindowBase_Loaded_1(object sender, RoutedEventArgs e)
+        private void CustWindowBase_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -702,7 +702,7 @@ namespace TALRORO.ADAgent.Windows
             showSettings(sender);
         }
 
-        private void txtCustomName_MouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
+        private void txtCustomName_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             WinUtil.ShowSettingsWindow(0,this);
         }
@@ -958,7 +958,7 @@ namespace TALRORO.ADAgent.Windows
             operateItems(ADActionType.Import, btnImport);
         }
 
-        private void btnImportNoSSO_Click_1(object sender, RoutedEventArgs e)
+        private void btnImportNoSSO_Click(object sender, RoutedEventArgs e)
         {
             operateItems(ADActionType.ImportWithNoSSO, btnImportNoSSO);
         }
@@ -971,17 +971,17 @@ namespace TALRORO.ADAgent.Windows
             operateItems(ADActionType.Edit, btnAllocate);
         }
 
-        private void btnEableSSO_Click_1(object sender, RoutedEventArgs e)
+        private void btnEnableSSO_Click(object sender, RoutedEventArgs e)
         {
             // The button's text decides the action; enableTALROROUserButtons sets it to the
             // disable text when every ticked user has IsAuthByAD true.
-            if (btnEableSSO.Text == AppRes.BtbDisableSSO)
+            if (btnEnableSSO.Text == AppRes.BtnDisableSSO)
             {
-                operateItems(ADActionType.DisableSSO, btnEableSSO);
+                operateItems(ADActionType.DisableSSO, btnEnableSSO);
             }
             else
             {
-                operateItems(ADActionType.EnableSSO, btnEableSSO);
+                operateItems(ADActionType.EnableSSO, btnEnableSSO);
             }
         }
 
@@ -995,7 +995,7 @@ namespace TALRORO.ADAgent.Windows
             getUserData();
         }
 
-        private void pageNavigate_CurrentIndexPropertyChanged_1(object sender, DependencyPropertyChangedEventArgs e)
+        private void pageNavigate_CurrentIndexPropertyChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Changing page or page size rebuilds the page and clears ticks.
             getCurrentPageData();
@@ -1006,12 +1006,12 @@ namespace TALRORO.ADAgent.Windows
             getCurrentPageData();
         }
 
-        private void txtSearch_TextChanged_1(object sender, TextChangedEventArgs e)
+        private void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
             showUserData();
         }
 
-        private void ButtonSearch_Click_1(object sender, RoutedEventArgs e)
+        private void ButtonSearch_Click(object sender, RoutedEventArgs e)
         {
             showUserData();
         }
@@ -1070,13 +1070,13 @@ namespace TALRORO.ADAgent.Windows
                 // value: none gives Enable, all gives Disable, a mix leaves it off.
                 if (lstselectedusers.Where(x => x.IsAuthByAD == true).Count() == 0)
                 {
-                    btnEableSSO.Text = AppRes.BtnEnableSSO;
-                    lstbuttons.Add(btnEableSSO);
+                    btnEnableSSO.Text = AppRes.BtnEnableSSO;
+                    lstbuttons.Add(btnEnableSSO);
                 }
                 else if (lstselectedusers.Where(x => x.IsAuthByAD == false).Count() == 0)
                 {
-                    btnEableSSO.Text = AppRes.BtbDisableSSO;
-                    lstbuttons.Add(btnEableSSO);
+                    btnEnableSSO.Text = AppRes.BtnDisableSSO;
+                    lstbuttons.Add(btnEnableSSO);
                 }
 
                 enableButtons(lstbuttons);
@@ -1231,7 +1231,7 @@ namespace TALRORO.ADAgent.Windows
 
         }
 
-        private void dgrid_MouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
+        private void dgrid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
         }
 

@@ -41,20 +41,20 @@ namespace Tests
         [Fact]
         public void DomainSettingsSavedInTheSettingsWindowOpenTheDomainAtSignIn()
         {
-            FuncResult<ActiveDirectoryAPI> wrong = VMDomainSever.TestDomainServer(ActiveDirectoryTests.Server, ActiveDirectoryTests.Admin, "wrong");
+            FuncResult<ActiveDirectoryAPI> wrong = VMDomainServer.TestDomainServer(ActiveDirectoryTests.Server, ActiveDirectoryTests.Admin, "wrong");
             Assert.False(wrong.Result);
             Assert.NotEqual("", wrong.Description);
-            FuncResult<ActiveDirectoryAPI> tested = VMDomainSever.TestDomainServer(ActiveDirectoryTests.Server, ActiveDirectoryTests.Admin, ActiveDirectoryTests.AdminPassword);
+            FuncResult<ActiveDirectoryAPI> tested = VMDomainServer.TestDomainServer(ActiveDirectoryTests.Server, ActiveDirectoryTests.Admin, ActiveDirectoryTests.AdminPassword);
             Assert.True(tested.Result);
-            new VMDomainSever().SaveData(ActiveDirectoryTests.Server, ActiveDirectoryTests.Admin, ActiveDirectoryTests.AdminPassword);
+            new VMDomainServer().SaveData(ActiveDirectoryTests.Server, ActiveDirectoryTests.Admin, ActiveDirectoryTests.AdminPassword);
 
             StaticView.InitialDomainServer(null);
-            Assert.True(StaticView.VmDomainSever.IsLoaded);
-            Assert.Equal(ActiveDirectoryTests.Admin, StaticView.VmDomainSever.Administrator);
-            new ActiveDirectoryAPI(StaticView.VmDomainSever.Server, StaticView.VmDomainSever.Administrator, StaticView.VmDomainSever.Password, true);
+            Assert.True(StaticView.VmDomainServer.IsLoaded);
+            Assert.Equal(ActiveDirectoryTests.Admin, StaticView.VmDomainServer.Administrator);
+            new ActiveDirectoryAPI(StaticView.VmDomainServer.Server, StaticView.VmDomainServer.Administrator, StaticView.VmDomainServer.Password, true);
 
             VMBase shared = null;
-            StaticView.InitialVMBase<VMDomainSever>(ref shared, null);
+            StaticView.InitialVMBase<VMDomainServer>(ref shared, null);
             Assert.True(shared.IsLoaded);
         }
 

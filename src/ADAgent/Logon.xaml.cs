@@ -33,7 +33,7 @@ namespace TALRORO.ADAgent
 		public Logon()
 		{
 			InitializeComponent();
-			hyperlink0.Inlines.Add(new Run((AppRes.SignUpRemain)));
+			hyperlinkSignUp.Inlines.Add(new Run(AppRes.SignUpRemain));
 		}
 
 		public Logon(bool logoff)
@@ -146,14 +146,14 @@ namespace TALRORO.ADAgent
 
 			AsyncUI.AsyncRun(() =>
 			{
-                FuncResult<bool> logonresut = Singleton<APIUtil>.Instance.APILogonSync(this.username, this.password);
+                FuncResult<bool> logonResult = Singleton<APIUtil>.Instance.APILogonSync(this.username, this.password);
 
 				// An empty string from this stage means success; otherwise it is the error text,
 				// falling back to the generic message when the service gives no description.
-				if (!logonresut.Result)
+				if (!logonResult.Result)
 				{
-					if (!string.IsNullOrEmpty(logonresut.Description))
-						return logonresut.Description;
+					if (!string.IsNullOrEmpty(logonResult.Description))
+						return logonResult.Description;
 					else
 						return AppRes.UserNameOrPasswordError;
 				}
@@ -170,7 +170,7 @@ namespace TALRORO.ADAgent
 				string userType = WellaNoSystem.Instance.Customer.UserType.ToUpper();
 				if (userType != "G" && userType != "H" && userType != "I" && userType != "V")
 				{
-					this.showMessage(AppRes.NotghiUser);
+					this.showMessage(AppRes.NotGroupAdminUser);
 					return;
 				}
 
@@ -189,9 +189,9 @@ namespace TALRORO.ADAgent
 					{
 						StaticView.InitialDomainServer(null);
 
-						string server = StaticView.VmDomainSever.Server;
-						string adminuser = StaticView.VmDomainSever.Administrator;
-						string adminpassword = StaticView.VmDomainSever.Password;
+						string server = StaticView.VmDomainServer.Server;
+						string adminuser = StaticView.VmDomainServer.Administrator;
+						string adminpassword = StaticView.VmDomainServer.Password;
 
 						// An empty server, administrator or password, or any exception, yields
 						// false and no API object is built.
@@ -237,7 +237,7 @@ namespace TALRORO.ADAgent
 			}
 		}
 
-		private void hyperlink0_Click(object sender, RoutedEventArgs e)
+		private void hyperlinkSignUp_Click(object sender, RoutedEventArgs e)
 		{
 			BrowserUtil.Navigate(WellaNoSystem.Instance.GetSignUpUri());
 		}

@@ -13,7 +13,7 @@ namespace TALRORO.ADAgent.Resource
         public static string PasswordMissed = "Please enter your password.";
         public static string SignInProgressTALRORO = "Signing in to your group account...";
         public static string UserNameOrPasswordError = "The user name or password is incorrect.";
-        public static string NotghiUser = "Only a group administrator can sign in to the AD Agent.";
+        public static string NotGroupAdminUser = "Only a group administrator can sign in to the AD Agent.";
         public static string SignInProgressAD = "Connecting to Active Directory...";
 
         // Service state

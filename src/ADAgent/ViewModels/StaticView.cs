@@ -12,7 +12,7 @@ namespace TALRORO.ADAgent.ViewModels
     public class StaticView
     {
         public static VMBasicInfo VmBasicInfo;
-        public static VMDomainSever VmDomainSever;
+        public static VMDomainServer VmDomainServer;
         public static VMGroupAccount VmGroupAccount;
         public static VMSettings VmDefaultSettings;
 
@@ -20,9 +20,9 @@ namespace TALRORO.ADAgent.ViewModels
         /// Runs the four initializers in a fixed order: domain server, basic info, group account,
         /// then settings. Any of the handlers may be null.
         /// </summary>
-        public static void InitialAll(EventHandler domainSeverLoaded, EventHandler basicInfoLoaded, EventHandler groupAccountLoaded, EventHandler settingsLoaded)
+        public static void InitialAll(EventHandler domainServerLoaded, EventHandler basicInfoLoaded, EventHandler groupAccountLoaded, EventHandler settingsLoaded)
         {
-            InitialDomainServer(domainSeverLoaded);
+            InitialDomainServer(domainServerLoaded);
             InitialBasicInfo(basicInfoLoaded);
             InitialGroupAccount(groupAccountLoaded);
             InitialVMSettings(settingsLoaded);
@@ -32,18 +32,18 @@ namespace TALRORO.ADAgent.ViewModels
         {
             // First call: the handler goes to the constructor and the method returns after
             // starting the load, so the handler is not also invoked here.
-            if (VmDomainSever == null)
+            if (VmDomainServer == null)
             {
-                VmDomainSever = new VMDomainSever(eventLoaded);
-                VmDomainSever.LoadData();
+                VmDomainServer = new VMDomainServer(eventLoaded);
+                VmDomainServer.LoadData();
                 return;
             }
             // Later call: the handler is subscribed for future loads and also invoked now, so a
             // late caller is still notified about data loaded earlier.
             if (eventLoaded != null)
             {
-                VmDomainSever.Loaded += eventLoaded;
-                eventLoaded(VmDomainSever, new EventArgs());
+                VmDomainServer.Loaded += eventLoaded;
+                eventLoaded(VmDomainServer, new EventArgs());
             }
         }
 
@@ -110,7 +110,7 @@ namespace TALRORO.ADAgent.ViewModels
         {
             VmBasicInfo = null;
             VmDefaultSettings = null;
-            VmDomainSever = null;
+            VmDomainServer = null;
             VmGroupAccount = null;
         }
 

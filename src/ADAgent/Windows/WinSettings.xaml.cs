@@ -87,13 +87,13 @@ namespace TALRORO.ADAgent.Windows
                 {
                     // The handlers given here are removed again in WinSettings_Closed, so the two
                     // lists must stay in step.
-                    StaticView.InitialAll(new EventHandler(VmDomainSever_Loaded), new EventHandler(VmBasicInfo_Loaded)
+                    StaticView.InitialAll(new EventHandler(VmDomainServer_Loaded), new EventHandler(VmBasicInfo_Loaded)
                         , new EventHandler(VmGroupAccount_Loaded), new EventHandler(VmSettings_Loaded));
                 }
                 else
                 {
                     this.Title = AppRes.DomainServerSettingsTitle;
-                    StaticView.InitialDomainServer(new EventHandler(VmDomainSever_Loaded));
+                    StaticView.InitialDomainServer(new EventHandler(VmDomainServer_Loaded));
                 }
                 lstTabGrids = new List<Grid>(){gridBasic,gridGroupAccount,gridDomainServer,gridSettings,gridAbout,gridEventLog};
                 lstBtnsStackPannel = new List<StackPanel>() { gridBasicBtns, gridGroupBtns, gridDomainBtns, gridSettingsBtns, gridAboutBtns, gridEventLogBtns };
@@ -163,12 +163,12 @@ namespace TALRORO.ADAgent.Windows
                     
                     StaticView.VmBasicInfo.Loaded -= new EventHandler(VmBasicInfo_Loaded);
                     StaticView.VmDefaultSettings.Loaded -= new EventHandler(VmSettings_Loaded);
-                    StaticView.VmDomainSever.Loaded -= new EventHandler(VmDomainSever_Loaded);
+                    StaticView.VmDomainServer.Loaded -= new EventHandler(VmDomainServer_Loaded);
                     StaticView.VmGroupAccount.Loaded -= new EventHandler(VmGroupAccount_Loaded);
                 }
                 else
                 {
-                    StaticView.VmDomainSever.Loaded -= new EventHandler(VmDomainSever_Loaded);
+                    StaticView.VmDomainServer.Loaded -= new EventHandler(VmDomainServer_Loaded);
                 }
                 isShowing = false;
             }
@@ -446,23 +446,23 @@ namespace TALRORO.ADAgent.Windows
         #endregion
 
         #region Domain server
-        private void VmDomainSever_Loaded(object sender, EventArgs e)
+        private void VmDomainServer_Loaded(object sender, EventArgs e)
         {
             this.Dispatcher.BeginInvoke(new DelegateDispatcher(() =>
             {
                 try
                 {
-                    gridDomainServer.DataContext = StaticView.VmDomainSever;
+                    gridDomainServer.DataContext = StaticView.VmDomainServer;
                     // PasswordBox.Password cannot be data bound, so the stored password is copied
                     // in by hand.
-                    this.pswBox.Password = StaticView.VmDomainSever.Password;
+                    this.pswBox.Password = StaticView.VmDomainServer.Password;
 
                     // When no server has been saved, the textbox is prefilled with the detected
                     // current domain server. Only the textbox changes; the view model keeps its
                     // empty value until the user saves.
-                    if (StaticView.VmDomainSever.Server == "" )
+                    if (StaticView.VmDomainServer.Server == "" )
                     {
-                        txtSever.Text = ActiveDirectoryAPI.TryGetCurrentDomainServer();
+                        txtServer.Text = ActiveDirectoryAPI.TryGetCurrentDomainServer();
                     }
                   
 
@@ -485,14 +485,14 @@ namespace TALRORO.ADAgent.Windows
                 // The field values are copied into locals on the UI thread so the background test
                 // never reads controls. The button is disabled to block a second submit while the
                 // test runs.
-                string newserver = txtSever.Text.Trim();
+                string newserver = txtServer.Text.Trim();
                 string newadmin = txtAdmin.Text.Trim();
                 string newpsd = this.pswBox.Password;
                 FrameworkElement btn = sender as FrameworkElement;
                 btn.IsEnabled = false;
                 AsyncUI.AsyncRun<FuncResult<ActiveDirectoryAPI>>(() =>
                 {
-                    return VMDomainSever.TestDomainServer(newserver, newadmin, newpsd);
+                    return VMDomainServer.TestDomainServer(newserver, newadmin, newpsd);
                 }, (FuncResult<ActiveDirectoryAPI> adapi) =>
                 {
                     // Returns to the Domain Server tab so the result message matches the visible
@@ -503,9 +503,9 @@ namespace TALRORO.ADAgent.Windows
                     {
                         // Captured before SaveData overwrites it, so the comparison below can tell
                         // whether the server actually changed.
-                        string oldserver = StaticView.VmDomainSever.Server;
+                        string oldserver = StaticView.VmDomainServer.Server;
 
-                        StaticView.VmDomainSever.SaveData(newserver, newadmin, newpsd);
+                        StaticView.VmDomainServer.SaveData(newserver, newadmin, newpsd);
                         if (this.Owner == null)
                         {
                             // In first-run mode, the tested connection is handed to a new main
@@ -560,7 +560,7 @@ namespace TALRORO.ADAgent.Windows
                     return;
                 if (!checkInput())
                     return;
-                string strser = txtSever.Text.Trim();
+                string strser = txtServer.Text.Trim();
                 string stradmin = txtAdmin.Text.Trim();
                 string strpsd = this.pswBox.Password;
 
@@ -569,7 +569,7 @@ namespace TALRORO.ADAgent.Windows
                 AsyncUI.AsyncRun<FuncResult<ActiveDirectoryAPI>>(() =>
                 {
 
-                    return VMDomainSever.TestDomainServer(strser, stradmin, strpsd);
+                    return VMDomainServer.TestDomainServer(strser, stradmin, strpsd);
 
                 }, (FuncResult<ActiveDirectoryAPI> adapi) =>
                 {
@@ -605,7 +605,7 @@ namespace TALRORO.ADAgent.Windows
         /// </summary>
         private bool checkInput()
         {
-            if (txtSever.Text.Trim() == "")
+            if (txtServer.Text.Trim() == "")
             {
                 MessageBox.Show(AppRes.DomainServerMissed);
                 return false;

@@ -13,15 +13,15 @@ using System;
 
 namespace TALRORO.ADAgent.ViewModels
 {
-    public class VMDomainSever : TALRORO.WindowsPhoneDataEntities.MOD.VMBase
+    public class VMDomainServer : TALRORO.WindowsPhoneDataEntities.MOD.VMBase
     {
         private string server;
         private string administrator;
         private string password;
 
-        public VMDomainSever() { }
+        public VMDomainServer() { }
 
-        public VMDomainSever(EventHandler eventloaded = null)
+        public VMDomainServer(EventHandler eventloaded = null)
             : base(eventloaded)
         { }
         public string Server

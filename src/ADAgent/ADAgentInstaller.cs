@@ -15,7 +15,7 @@ namespace TALRORO.ADAgent
 	/// RunInstaller(true) lets installer tools find and run this class from the assembly.
 	/// </summary>
 	[System.ComponentModel.RunInstaller(true)]
-	public class Installer1 : Installer
+	public class ADAgentInstaller : Installer
 	{
         private System.ComponentModel.IContainer components;
         private System.Diagnostics.EventLogInstaller log = new System.Diagnostics.EventLogInstaller();
@@ -23,7 +23,7 @@ namespace TALRORO.ADAgent
         private string serviceprojectname = "ADAgentService";
         private string processname = "ADAgent";
 
-		public Installer1()
+		public ADAgentInstaller()
 		{
 			InitializeComponent();
 

@@ -38,7 +38,7 @@ namespace TALRORO.ADAgent.Windows
         /// </summary>
         List<Customers> listSubGroups = new List<Customers>();
         List<Customers> lstCustomers;
-        List<ADUser> aduser;
+        List<ADUser> adUsers;
         /// <summary>
         /// Display rows for the subgroup combo box; slot 0 is the "none" entry, so it lines up with
         /// the null in lstSubgroupID.
@@ -50,13 +50,13 @@ namespace TALRORO.ADAgent.Windows
         /// </summary>
         List<Customers> lstSubgroupID = new List<Customers> { null };
         /// <summary>
-        /// Indent prefix for the row being added, rebuilt by GettreeNote from the current depth.
+        /// Indent prefix for the row being added, rebuilt by SetSubgroupHead from the current depth.
         /// </summary>
         string subgrouphead = "";
         /// <summary>
         /// Current tree depth; it starts at 1 so that even root subgroups are indented once.
         /// </summary>
-        int treeNote = 1;
+        int treeLevel = 1;
         /// <summary>
         /// The prefix and name are copied here on OK; userType and subGroupID are kept current by
         /// the combo-box selection handlers.
@@ -75,19 +75,19 @@ namespace TALRORO.ADAgent.Windows
             InitializeComponent();
             vm.LoadData();
             spinfo.DataContext = vm;
-            List<string> listuser = new List<string> { "Regular Member", "Subgroup Admin", "Group Admin", "Guest User" };
-            comType.ItemsSource = listuser;
-            string indextype = ConfigHelper.Instance.GetValue("UserType");
-            if (string.IsNullOrEmpty(indextype))
+            List<string> userTypes = new List<string> { "Regular Member", "Subgroup Admin", "Group Admin", "Guest User" };
+            comType.ItemsSource = userTypes;
+            string typeIndex = ConfigHelper.Instance.GetValue("UserType");
+            if (string.IsNullOrEmpty(typeIndex))
             {
                 comType.SelectedIndex = 0;
             }
             else
             {
                 // The stored value is the combo index written by ButtonOK_Click.
-                comType.SelectedIndex = int.Parse(indextype);
+                comType.SelectedIndex = int.Parse(typeIndex);
             }
-            aduser = lstusers;
+            adUsers = lstusers;
             lstCustomers = lstAllCustomers;
             GetSubGroup();
             comSubgroup_Load();           
@@ -103,20 +103,20 @@ namespace TALRORO.ADAgent.Windows
         private void comSubgroup_Load()
         {
             // Roots are subgroups whose SubGroupID is "0" or equal to their own CustomerID.
-            var index = listSubGroups.Where(r => r.SubGroupID == r.CustomerID.ToString() || r.SubGroupID == "0").ToList();
-            for (int i = 0; i < index.Count; i++)
+            var topSubgroups = listSubGroups.Where(r => r.SubGroupID == r.CustomerID.ToString() || r.SubGroupID == "0").ToList();
+            for (int i = 0; i < topSubgroups.Count; i++)
             {
-                var subNote = index[i];
+                var subgroup = topSubgroups[i];
                 // A root is taken out of the working list before its children are searched.
-                // Otherwise a self-referencing root would match itself in TreeNote and be listed
+                // Otherwise a self-referencing root would match itself in AddChildSubgroups and be listed
                 // as its own child.
-                listSubGroups.Remove(subNote);
-                GettreeNote();
-                // With treeNote at 1, a root named Sales becomes "   |--Sales"; its child one
+                listSubGroups.Remove(subgroup);
+                SetSubgroupHead();
+                // With treeLevel at 1, a root named Sales becomes "   |--Sales"; its child one
                 // level down gets six spaces.
-                lstSubgroup.Add(subgrouphead + "|--" + subNote.Username);
-                lstSubgroupID.Add(subNote);
-                TreeNote(subNote);
+                lstSubgroup.Add(subgrouphead + "|--" + subgroup.Username);
+                lstSubgroupID.Add(subgroup);
+                AddChildSubgroups(subgroup);
             }
 
             // ItemsSource is assigned only after both lists are complete, so the SelectionChanged
@@ -125,8 +125,8 @@ namespace TALRORO.ADAgent.Windows
 
             // The stored value is the full display string, indent included, so a subgroup that
             // moves to another depth no longer matches.
-            string indextype = ConfigHelper.Instance.GetValue("Subgroup");
-            if (string.IsNullOrEmpty(indextype))
+            string rememberedSubgroup = ConfigHelper.Instance.GetValue("Subgroup");
+            if (string.IsNullOrEmpty(rememberedSubgroup))
             {
                 comSubgroup.SelectedIndex = 0;
             }
@@ -135,7 +135,7 @@ namespace TALRORO.ADAgent.Windows
                 int i = 0;
                 foreach (string name in lstSubgroup)
                 {
-                    if (name == indextype)
+                    if (name == rememberedSubgroup)
                     {
                         break;
                     }
@@ -152,27 +152,27 @@ namespace TALRORO.ADAgent.Windows
         /// before its next sibling. Depth is raised on entry and lowered on exit, so siblings share
         /// the same indent.
         /// </summary>
-        private void TreeNote(Customers currentSub)
+        private void AddChildSubgroups(Customers currentSub)
         {
-            var index = listSubGroups.Where(r => r.SubGroupID == currentSub.CustomerID.ToString()).ToList();
-            treeNote += 1;
-            foreach (var subNote in index)
+            var childSubgroups = listSubGroups.Where(r => r.SubGroupID == currentSub.CustomerID.ToString()).ToList();
+            treeLevel += 1;
+            foreach (var subgroup in childSubgroups)
             {
-                GettreeNote();
-                lstSubgroup.Add(subgrouphead + "|--" + subNote.Username);
-                lstSubgroupID.Add(subNote);
-                TreeNote(subNote);
+                SetSubgroupHead();
+                lstSubgroup.Add(subgrouphead + "|--" + subgroup.Username);
+                lstSubgroupID.Add(subgroup);
+                AddChildSubgroups(subgroup);
             }
-            treeNote -= 1;
+            treeLevel -= 1;
         }
 
         /// <summary>
         /// Builds three spaces per depth level; depth 2 gives six spaces.
         /// </summary>
-        private void GettreeNote()
+        private void SetSubgroupHead()
         {
             subgrouphead = "";
-            for (int i = 0; i < treeNote; i++)
+            for (int i = 0; i < treeLevel; i++)
             {
                 subgrouphead += "   ";
             }
@@ -234,12 +234,12 @@ namespace TALRORO.ADAgent.Windows
                     txttitlename.IsEnabled = false;
                     txtname.IsEnabled = false;
                     Edit_Load();
-                    if (aduser.Count > 1)
+                    if (adUsers.Count > 1)
                     {
                         // With several users, the name and email rows are replaced by a list of
                         // their emails. The height grows by 15 per line, capped at five users: 3
                         // users gives 370, 8 users gives 400.
-                        int maxcount = aduser.Count > 5 ? 5 : aduser.Count;
+                        int maxcount = adUsers.Count > 5 ? 5 : adUsers.Count;
                         txtUserName.Visibility = Visibility.Collapsed;
                         Prefix.Visibility = Visibility.Collapsed;
                         PrefixInfo.Visibility = Visibility.Collapsed;
@@ -252,7 +252,7 @@ namespace TALRORO.ADAgent.Windows
                         MoreSelected.Visibility = Visibility.Visible;
                         MoreSelectedHead.Visibility = Visibility.Visible;
                         this.Height = 325 + 15 * maxcount;
-                        foreach (var item in aduser)
+                        foreach (var item in adUsers)
                         {
                             if (string.IsNullOrEmpty(MoreSelected.Text))
                             {
@@ -326,7 +326,7 @@ namespace TALRORO.ADAgent.Windows
                 }
                 // This must come after the prefix setup: for a single user in edit or disable-SSO
                 // mode it overwrites the prefix with the part split from the user name.
-                SetNameandEmail();
+                SetNameAndEmail();
                 // Runs on load so a quota that already exceeds the share shows its error right
                 // away; password checks are skipped on this pass.
                 validateInput(true);
@@ -338,7 +338,7 @@ namespace TALRORO.ADAgent.Windows
             }
         }
         /// <summary>
-        /// Reads everything from aduser[0], even when several users are being edited.
+        /// Reads everything from adUsers[0], even when several users are being edited.
         /// </summary>
         private void Edit_Load()
         {
@@ -349,11 +349,11 @@ namespace TALRORO.ADAgent.Windows
             {
                 if (null != item)
                 {
-                    if (item.CustomerID.ToString() == aduser[0].SubGroupID)
+                    if (item.CustomerID.ToString() == adUsers[0].SubGroupID)
                     {
                         // The user's UserType is overwritten with the type of the subgroup it
                         // belongs to.
-                        aduser[0].UserType = item.UserType;
+                        adUsers[0].UserType = item.UserType;
                         this.comSubgroup.SelectedIndex = index;
                         break;
                     }
@@ -362,7 +362,7 @@ namespace TALRORO.ADAgent.Windows
             }
             foreach (var customer in lstCustomers)
             {
-                if (customer.CustomerID == aduser[0].CustomerID)
+                if (customer.CustomerID == adUsers[0].CustomerID)
                 {
                     if (Convert.ToInt64(customer.TotalSpace) >= 1073741824L)
                     {
@@ -419,15 +419,15 @@ namespace TALRORO.ADAgent.Windows
         /// In edit and disable-SSO modes the stored name is split at the first '-' into prefix and
         /// name: "abc-john-doe" gives prefix "abc" and name "john-doe".
         /// </summary>
-        private void SetNameandEmail()
+        private void SetNameAndEmail()
         {
-            if (aduser.Count == 1)
+            if (adUsers.Count == 1)
             {
                 if (this.Title == AppRes.TitleEdit || this.Title == AppRes.TitleDisableSSO)
                 {
 
                     txttitlename.Text = "";
-                    string[] names = aduser[0].UserName.Split(new char[] { '-' });
+                    string[] names = adUsers[0].UserName.Split(new char[] { '-' });
                     if (names.Length == 1)
                     {
                         txtname.Text = names[0];
@@ -440,9 +440,9 @@ namespace TALRORO.ADAgent.Windows
                 }
                 else
                 {
-                    this.txtname.Text = aduser[0].UserName;
+                    this.txtname.Text = adUsers[0].UserName;
                 }
-                this.txtemail.Text = aduser[0].Email;
+                this.txtemail.Text = adUsers[0].Email;
             }
             else
             {
@@ -452,7 +452,7 @@ namespace TALRORO.ADAgent.Windows
                 if (this.Title == AppRes.TitleDisableSSO)
                 {
                     this.txttitlename.Text = "";
-                    foreach (ADUser user in aduser)
+                    foreach (ADUser user in adUsers)
                     {
                         string[] names = user.UserName.Split(new char[] { '-' });
                         if (names.Length == 1)
@@ -473,7 +473,7 @@ namespace TALRORO.ADAgent.Windows
                 }
                 else
                 {
-                    foreach (ADUser user in aduser)
+                    foreach (ADUser user in adUsers)
                     {
                         this.txtname.Text += user.UserName + ",";
                         this.txtemail.Text += user.Email + ",";

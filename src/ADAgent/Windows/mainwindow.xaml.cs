@@ -338,13 +338,13 @@ namespace TALRORO.ADAgent.Windows
                         {
                             // For example, 1.5 × 1024^4 bytes used passes 1.5 to FormatCurrency
                             // with 2 decimals, followed by " T".
-                            Storage.Text = StringUtil.FormatCurrency((double)StaticView.VmGroupAccount.GroupAccountInfo.UsedSpace / (double)(scale * scale * scale * scale), 2) + " T";
+                            Storage.Text = StringUtil.FormatCurrency((double)StaticView.VmGroupAccount.GroupAccountInfo.UsedSpace / (scale * scale * scale * scale), 2) + " T";
                         }
                         else { Storage.Text = StaticView.VmGroupAccount.GroupAccountInfo.FormatedUsedSpace; }
 
                         if (StaticView.VmGroupAccount.GroupAccountInfo.TotalSpace >= scale * scale * scale * scale)
                         {
-                            Storage.Text = Storage.Text + "/" + StringUtil.FormatCurrency((double)StaticView.VmGroupAccount.GroupAccountInfo.TotalSpace / (double)(scale * scale * scale * scale), 2) + " T";
+                            Storage.Text = Storage.Text + "/" + StringUtil.FormatCurrency((double)StaticView.VmGroupAccount.GroupAccountInfo.TotalSpace / (scale * scale * scale * scale), 2) + " T";
                         }
                         else { Storage.Text = Storage.Text + "/" + StaticView.VmGroupAccount.GroupAccountInfo.FormatedTotalSpace; }
 
@@ -370,14 +370,14 @@ namespace TALRORO.ADAgent.Windows
 
                         if (StaticView.VmGroupAccount.GroupAccountInfo.UsedDownloadBytes >= scale * scale * scale * scale)
                         {
-                            Downloadbytes.Text = StringUtil.FormatCurrency((double)StaticView.VmGroupAccount.GroupAccountInfo.UsedDownloadBytes / (double)(scale * scale * scale * scale), 2) + " T";
+                            Downloadbytes.Text = StringUtil.FormatCurrency((double)StaticView.VmGroupAccount.GroupAccountInfo.UsedDownloadBytes / (scale * scale * scale * scale), 2) + " T";
 
                         }
                         else { Downloadbytes.Text = StaticView.VmGroupAccount.GroupAccountInfo.FormatedUsedDownloadBytes; }
 
                         if (StaticView.VmGroupAccount.GroupAccountInfo.TotalDownloadBytes >= scale * scale * scale * scale)
                         {
-                            Downloadbytes.Text = Downloadbytes.Text + "/" + StringUtil.FormatCurrency((double)StaticView.VmGroupAccount.GroupAccountInfo.TotalDownloadBytes / (double)(scale * scale * scale * scale), 2) + " T";
+                            Downloadbytes.Text = Downloadbytes.Text + "/" + StringUtil.FormatCurrency((double)StaticView.VmGroupAccount.GroupAccountInfo.TotalDownloadBytes / (scale * scale * scale * scale), 2) + " T";
 
                         }
                         else { Downloadbytes.Text = Downloadbytes.Text + "/" + StaticView.VmGroupAccount.GroupAccountInfo.FormatedTotalDownloadBytes; }
@@ -608,11 +608,11 @@ namespace TALRORO.ADAgent.Windows
                 if (radTALRORO.IsChecked == true)
                 {
                     // Three filters: group users only, non-group users only, or everyone.
-                    _lstAllusers = _userView.ListUsers.Where(x => x.IsTALROROUser == true);
+                    _lstAllusers = _userView.ListUsers.Where(x => x.IsTALROROUser);
                 }
                 else if (radNoTALRORO.IsChecked == true)
                 {
-                    _lstAllusers = _userView.ListUsers.Where(x => x.IsTALROROUser == false);
+                    _lstAllusers = _userView.ListUsers.Where(x => !x.IsTALROROUser);
                 }
                 else
                 {
@@ -693,7 +693,7 @@ namespace TALRORO.ADAgent.Windows
             }
             else
             {
-                WinUtil.Logoff(this); ;
+                WinUtil.Logoff(this);
             }
         }
 
@@ -953,7 +953,7 @@ namespace TALRORO.ADAgent.Windows
             }));
         }
 
-        private void btnImport_MouseUp(object sender, RoutedEventArgs e)
+        private void btnImport_Click(object sender, RoutedEventArgs e)
         {
             operateItems(ADActionType.Import, btnImport);
         }
@@ -966,7 +966,7 @@ namespace TALRORO.ADAgent.Windows
         /// <summary>
         /// This handler runs the Edit action on the Allocate button.
         /// </summary>
-        private void btnCollate_MouseUp(object sender, RoutedEventArgs e)
+        private void btnAllocate_Click(object sender, RoutedEventArgs e)
         {
             operateItems(ADActionType.Edit, btnAllocate);
         }
@@ -985,12 +985,12 @@ namespace TALRORO.ADAgent.Windows
             }
         }
 
-        private void btnDelete_MouseUp(object sender, RoutedEventArgs e)
+        private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
             operateItems(ADActionType.Delete, btnDelete);
         }
 
-        private void btnRefresh_MouseUp(object sender, RoutedEventArgs e)
+        private void btnRefresh_Click(object sender, RoutedEventArgs e)
         {
             getUserData();
         }
@@ -1068,12 +1068,12 @@ namespace TALRORO.ADAgent.Windows
                 };
                 // The SSO button is offered only when every ticked user has the same IsAuthByAD
                 // value: none gives Enable, all gives Disable, a mix leaves it off.
-                if (lstselectedusers.Where(x => x.IsAuthByAD == true).Count() == 0)
+                if (lstselectedusers.Where(x => x.IsAuthByAD).Count() == 0)
                 {
                     btnEnableSSO.Text = AppRes.BtnEnableSSO;
                     lstbuttons.Add(btnEnableSSO);
                 }
-                else if (lstselectedusers.Where(x => x.IsAuthByAD == false).Count() == 0)
+                else if (lstselectedusers.Where(x => !x.IsAuthByAD).Count() == 0)
                 {
                     btnEnableSSO.Text = AppRes.BtnDisableSSO;
                     lstbuttons.Add(btnEnableSSO);
@@ -1105,11 +1105,11 @@ namespace TALRORO.ADAgent.Windows
                 // nothing.
                 if (_lstSelectUser.Count > 0)
                 {
-                    if (_lstSelectUser.Where(x => x.IsTALROROUser == true).Count() == 0)
+                    if (_lstSelectUser.Where(x => x.IsTALROROUser).Count() == 0)
                     {
                         enableNoTALROROUserButtons();
                     }
-                    else if (_lstSelectUser.Where(x => x.IsTALROROUser == false).Count() == 0)
+                    else if (_lstSelectUser.Where(x => !x.IsTALROROUser).Count() == 0)
                     {
                         enableTALROROUserButtons(_lstSelectUser);
                     }
@@ -1150,7 +1150,7 @@ namespace TALRORO.ADAgent.Windows
                     }
                 }
 
-                if (value == true)
+                if (value)
                 {
                     // Select-all replaces the ticked list with a new list of this page's users;
                     // clear empties it.
@@ -1173,16 +1173,16 @@ namespace TALRORO.ADAgent.Windows
         private void updateListSelectedUsers(ADUser user)
         {
             // Keeps _lstSelectUser in step with one user's IsSelected without adding duplicates.
-            if (user.IsSelected == true)
+            if (user.IsSelected)
             {
-                if (_lstSelectUser.Contains(user) == false)
+                if (!_lstSelectUser.Contains(user))
                 {
                     _lstSelectUser.Add(user);
                 }
             }
             else
             {
-                if (_lstSelectUser.Contains(user) == true)
+                if (_lstSelectUser.Contains(user))
                 {
                     _lstSelectUser.Remove(user);
                 }

@@ -65,12 +65,12 @@ namespace TALRORO.ADAgent.Windows
         private string svcName = "WellaNo Active Directory Agent Service";
 
         /// <summary>
-        /// lstTabGrids and lstBtnsStackPannel are parallel lists in the same order, so one index
+        /// lstTabGrids and lstBtnsStackPanel are parallel lists in the same order, so one index
         /// shows a content grid and its button row: 0 basic, 1 group, 2 domain server, 3 settings,
         /// 4 about, 5 troubleshooting.
         /// </summary>
         private List<Grid> lstTabGrids = null;
-        private List<StackPanel> lstBtnsStackPannel = null;
+        private List<StackPanel> lstBtnsStackPanel = null;
         public WinSettings(int tabIndex,Window parent)
         {
             this.InitializeComponent();
@@ -96,10 +96,10 @@ namespace TALRORO.ADAgent.Windows
                     StaticView.InitialDomainServer(new EventHandler(VmDomainServer_Loaded));
                 }
                 lstTabGrids = new List<Grid>(){gridBasic,gridGroupAccount,gridDomainServer,gridSettings,gridAbout,gridEventLog};
-                lstBtnsStackPannel = new List<StackPanel>() { gridBasicBtns, gridGroupBtns, gridDomainBtns, gridSettingsBtns, gridAboutBtns, gridEventLogBtns };
+                lstBtnsStackPanel = new List<StackPanel>() { gridBasicBtns, gridGroupBtns, gridDomainBtns, gridSettingsBtns, gridAboutBtns, gridEventLogBtns };
                 // Called last because the Selected handler reads both lists, which must exist
                 // before any tab is selected.
-                setTable(tabIndex);
+                setTab(tabIndex);
             }
             catch(Exception ex)
             {
@@ -186,9 +186,9 @@ namespace TALRORO.ADAgent.Windows
         /// <summary>
         /// Picks the header by its position in spHeader, while the shown grid comes from the
         /// header's Tag. These differ for the last two headers: position 4 has Tag 5 and position 5
-        /// has Tag 4, so setTable(4) shows the troubleshooting grid.
+        /// has Tag 4, so setTab(4) shows the troubleshooting grid.
         /// </summary>
-        private void setTable(int tabIndex)
+        private void setTab(int tabIndex)
         {
             (spHeader.Children[tabIndex] as ControlTabHeaderButton).IsSelected = true;
         }
@@ -205,12 +205,12 @@ namespace TALRORO.ADAgent.Windows
                     if (i == index)
                     {
                         lstTabGrids[i].Visibility = Visibility.Visible;
-                        lstBtnsStackPannel[i].Visibility = Visibility.Visible;
+                        lstBtnsStackPanel[i].Visibility = Visibility.Visible;
                     }
                     else
                     {
                         lstTabGrids[i].Visibility = Visibility.Collapsed;
-                        lstBtnsStackPannel[i].Visibility = Visibility.Collapsed;
+                        lstBtnsStackPanel[i].Visibility = Visibility.Collapsed;
                     }
                 }
             }
@@ -439,7 +439,7 @@ namespace TALRORO.ADAgent.Windows
             StaticView.VmGroupAccount.Refresh();
         }
 
-        private void ButtonUpgrateGroupAccount_Click(object sender, RoutedEventArgs e)
+        private void ButtonUpgradeGroupAccount_Click(object sender, RoutedEventArgs e)
         {
             BrowserUtil.Navigate(WellaNoSystem.Instance.GetSubscribeUri());
         }
@@ -497,7 +497,7 @@ namespace TALRORO.ADAgent.Windows
                 {
                     // Returns to the Domain Server tab so the result message matches the visible
                     // tab.
-                    setTable(2);
+                    setTab(2);
 
                     if (adapi.Result)
                     {
@@ -558,8 +558,6 @@ namespace TALRORO.ADAgent.Windows
             {
                 if (!checkInput())
                     return;
-                if (!checkInput())
-                    return;
                 string strser = txtServer.Text.Trim();
                 string stradmin = txtAdmin.Text.Trim();
                 string strpsd = this.pswBox.Password;
@@ -573,7 +571,7 @@ namespace TALRORO.ADAgent.Windows
 
                 }, (FuncResult<ActiveDirectoryAPI> adapi) =>
                 {
-                    setTable(2);
+                    setTab(2);
                     if (adapi.Result)
                     {
                         // A test only needs the result, so the connection object it opened is
@@ -665,12 +663,12 @@ namespace TALRORO.ADAgent.Windows
 
                 // Opened as a modal dialog owned by and centered on this window, so the settings
                 // window waits until the email page closes.
-                SendEmailPage winMain = new SendEmailPage(strsupport, title, body)
+                SendEmailPage sendEmailPage = new SendEmailPage(strsupport, title, body)
                 {
                     Owner = this,
                     WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner
                 };
-                winMain.ShowDialog();
+                sendEmailPage.ShowDialog();
             }
             catch (Exception ex)
             {
@@ -690,15 +688,15 @@ namespace TALRORO.ADAgent.Windows
         private void btnADDomainSet_Click(object sender, RoutedEventArgs e)
         {
             // Both domain troubleshooting buttons do the same thing. The direct call shows the
-            // domain server grid, and setTable marks its header (position 2, Tag 2) as selected.
+            // domain server grid, and setTab marks its header (position 2, Tag 2) as selected.
             ControlTabHeaderButton_Selected(ctbTabDomainServer, null);
-            setTable(2);
+            setTab(2);
         }
 
         private void btnADDomainCheck_Click(object sender, RoutedEventArgs e)
         {
             ControlTabHeaderButton_Selected(ctbTabDomainServer, null);
-            setTable(2);
+            setTab(2);
         }
 
         /// <summary>
@@ -710,13 +708,13 @@ namespace TALRORO.ADAgent.Windows
             ShowProgress("Checking AD Agent Service...");
             // Existence is checked first, because asking for the running state of a service that
             // does not exist has no meaningful answer.
-            bool svcExisting1 = ServiceSelfInstaller.isServiceIsExisted(svcName);
-            if (!svcExisting1)
+            bool svcExists = ServiceSelfInstaller.isServiceIsExisted(svcName);
+            if (!svcExists)
             {
                 HideProgress();
-                string str = "AD Agent service does not exist, please reinstall WellaNo AD Agent software.";
-                LogUtil.LogInfo(str);
-                MessageBox.Show(str);
+                string message = "AD Agent service does not exist, please reinstall WellaNo AD Agent software.";
+                LogUtil.LogInfo(message);
+                MessageBox.Show(message);
                 return;
             }
 
@@ -733,8 +731,8 @@ namespace TALRORO.ADAgent.Windows
             String strResult = "";
             ShowProgress("Checking AD Agent Service...");
 
-            bool svcExisting2 = ServiceSelfInstaller.isServiceIsExisted(svcName);
-            if (!svcExisting2)
+            bool svcExists = ServiceSelfInstaller.isServiceIsExisted(svcName);
+            if (!svcExists)
             {
                 strResult = "AD Agent service does not exist, please reinstall WellaNo AD Agent software.";
                 LogUtil.LogInfo(strResult);
@@ -766,8 +764,8 @@ namespace TALRORO.ADAgent.Windows
             String strResult = "";
             ShowProgress("Checking AD Agent Service...");
 
-            bool svcExisting3 = ServiceSelfInstaller.isServiceIsExisted(svcName);
-            if (!svcExisting3)
+            bool svcExists = ServiceSelfInstaller.isServiceIsExisted(svcName);
+            if (!svcExists)
             {
                 strResult = "AD Agent service does not exist, please reinstall WellaNo AD Agent software.";
                 LogUtil.LogInfo(strResult);

@@ -16,7 +16,7 @@ namespace TALRORO.ADAgent.Util
             return true;
         }
 
-        public bool TrytoLogon()
+        public bool TryToLogon()
         {
             return true;
         }

@@ -45,10 +45,10 @@ namespace TALRORO.ADAgent.Util
             {
                 // The window must already have a presentation source. Otherwise the cast yields
                 // null, reading Handle throws, and the error is only logged.
-                IntPtr source_window = ((HwndSource)PresentationSource.FromVisual(window)).Handle;
+                IntPtr windowHandle = ((HwndSource)PresentationSource.FromVisual(window)).Handle;
 
                 Properties.Settings setting = new Properties.Settings();
-                setting.w = (long)source_window;
+                setting.w = (long)windowHandle;
                 setting.Save();
             }
             catch (Exception ex)
@@ -65,8 +65,8 @@ namespace TALRORO.ADAgent.Util
                 // shown before the current one closes, so one window stays open throughout.
                 StaticView.ClearView();
 
-                Logon log = new Logon(true);
-                log.Show();
+                Logon logon = new Logon(true);
+                logon.Show();
                 currentWindow.Close();
             }
             catch(Exception ex)

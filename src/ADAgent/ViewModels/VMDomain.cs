@@ -66,7 +66,7 @@ namespace TALRORO.ADAgent.ViewModels
         /// backslash is replaced first so that the backslashes added by later steps are not escaped
         /// again; for example, "A (B)" becomes "A \28B\29".
         /// </summary>
-        private string changeChar(string oldstr)
+        private string escapeLdapChars(string oldstr)
         {
             oldstr = oldstr.Replace("\\", "\\5c");
             oldstr = oldstr.Replace("*", "\\2a");
@@ -87,9 +87,9 @@ namespace TALRORO.ADAgent.ViewModels
                 }
                 // Entry names have the form "OU=Sales" or "CN=Admins"; index 1 is the text after
                 // the '=', here "Sales".
-                string[] array = subentry.Name.Split('=');
-                string name = array[1];
-                string by = changeChar(array[1]);
+                string[] nameParts = subentry.Name.Split('=');
+                string name = nameParts[1];
+                string escapedName = escapeLdapChars(nameParts[1]);
                 if (schemaClassName == OU)
                 {
                     // The Domain Controllers unit and everything beneath it are left out of the
@@ -101,7 +101,7 @@ namespace TALRORO.ADAgent.ViewModels
                         // parent's path, so "Sales" under parent path P gives "OU=Sales," followed
                         // by P.
                         int typeId = Math.Min(parentitem.TypeId + 1, 2);
-                        DomainItem di = new DomainItem() { Name = name, TypeId = typeId, Parent = parentitem, OuPath = "OU=" + by + "," + parentitem.OuPath };
+                        DomainItem di = new DomainItem() { Name = name, TypeId = typeId, Parent = parentitem, OuPath = "OU=" + escapedName + "," + parentitem.OuPath };
                         parentitem.SubItems.Add(di);
                         SyncSubOU(subentry, di);
                     }

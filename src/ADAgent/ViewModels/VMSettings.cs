@@ -166,11 +166,11 @@ namespace TALRORO.ADAgent.ViewModels
         /// ToString forms, so booleans go as True or False. Auto change service password is not
         /// sent. Waits up to ten seconds, like LoadDataFromServer.
         /// </summary>
-        public static FuncResult<bool> SaveDataToServer(long defaultspace,long defaultdownloadbytes,bool iscahcecredential,bool isautocreatesubuser)
+        public static FuncResult<bool> SaveDataToServer(long defaultspace,long defaultdownloadbytes,bool iscachecredential,bool isautocreatesubuser)
         {
             FuncResult<bool> result = new FuncResult<bool>();
             ManualResetEvent mre = new ManualResetEvent(false); // default is 'false' means that the state is 'Non-Signal'
-            APIGroupUpdateAuthenticationSettings api = new APIGroupUpdateAuthenticationSettings(defaultspace.ToString(),defaultdownloadbytes.ToString(), iscahcecredential.ToString(), isautocreatesubuser.ToString());
+            APIGroupUpdateAuthenticationSettings api = new APIGroupUpdateAuthenticationSettings(defaultspace.ToString(),defaultdownloadbytes.ToString(), iscachecredential.ToString(), isautocreatesubuser.ToString());
             api.ActionCallback += exeResult =>
             {
                 result = exeResult;
@@ -212,7 +212,7 @@ namespace TALRORO.ADAgent.ViewModels
 
         #endregion load and save data 获取和保存数据
 
-        #region methed 常规方法
+        #region method 常规方法
 
         public void StopService()
         {
@@ -276,6 +276,6 @@ namespace TALRORO.ADAgent.ViewModels
             return landingPageUrl;
         }
 
-        #endregion methed 常规方法
+        #endregion method 常规方法
     }
 }

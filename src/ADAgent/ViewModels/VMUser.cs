@@ -144,7 +144,7 @@ namespace TALRORO.ADAgent.ViewModels
                     userCount = results.Count;
                     LogUtil.LogInfo("result count:" + userCount.ToString());
                     using (results)
-                    foreach (SearchResult result1 in results)
+                    foreach (SearchResult searchResult in results)
                     {
 						if (this.IsCanceled)
                         {
@@ -152,7 +152,7 @@ namespace TALRORO.ADAgent.ViewModels
                         }						
                         try
                         {
-                            ADUser user = ADUser.GetADUserByRecord(result1.GetDirectoryEntry());
+                            ADUser user = ADUser.GetADUserByRecord(searchResult.GetDirectoryEntry());
                             // Users with a blank email are skipped because matching is done by
                             // email. A null Email throws here, and that record is logged and
                             // skipped in the catch below.
@@ -174,7 +174,7 @@ namespace TALRORO.ADAgent.ViewModels
                                     user.CustomerID = customer.CustomerID;
                                     user.SubGroupID = customer.SubGroupID;
                                     user.UserName = customer.Username;
-                                    if (customer.IsAuthByAD == true)
+                                    if (customer.IsAuthByAD)
                                     {
                                         user.IsAuthByAD = true;
                                         user.AuthIconPath = TALRORO.ADAgent.Resource.AppRes.SSOPng;
@@ -221,11 +221,11 @@ namespace TALRORO.ADAgent.ViewModels
 
         /// <summary>
         /// Creates one account per directory user. When a password is given, it also calls
-        /// enableSSO for the new account. Per-user reports go to Apicomplete and the batch summary
+        /// enableSSO for the new account. Per-user reports go to apiComplete and the batch summary
         /// to complete.
         /// </summary>
         public void ImportUsers(List<ADUser> lstusers, string usernamehead, string username, string userType = null, string subGroupID = "0", Action<ResultInfo> complete = null,
-            long maxspace = MAXSPACE, long maxdownloadBytes = MAXDOWNLOADBYTES, string password = "", Action<ResultInfo> Apicomplete = null)
+            long maxspace = MAXSPACE, long maxdownloadBytes = MAXDOWNLOADBYTES, string password = "", Action<ResultInfo> apiComplete = null)
         {
             try
             {
@@ -254,26 +254,26 @@ namespace TALRORO.ADAgent.ViewModels
                             user.UserName = usernamehead + user.UserName;
                         }
                         issuccess = false;
-                        FuncResult<long> funcre = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.CreateSubUsersSync(user, userType, subGroupID, maxspace, maxdownloadBytes);
-                        issuccess = funcre.Result && funcre.status == 0;
+                        FuncResult<long> createResult = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.CreateSubUsersSync(user, userType, subGroupID, maxspace, maxdownloadBytes);
+                        issuccess = createResult.Result && createResult.status == 0;
                         // Creation counts only when Result is true and status is 0. ObjValue then
                         // holds the new customer ID, which is passed to enableSSO.
-                        if (funcre.Result && funcre.status == 0)
+                        if (createResult.Result && createResult.status == 0)
                         {
                             if (!string.IsNullOrEmpty(password))
                             {
                                 // With a password, the user is counted only if enableSSO also
                                 // returns Result and ObjValue true; otherwise its description is
                                 // kept as the latest failure text.
-                                FuncResult<bool> funcre2 = enableSSO(false, funcre.ObjValue, password);
-                                issuccess = funcre2.Result && funcre2.ObjValue;
-                                if (funcre2.Result && funcre2.ObjValue)
+                                FuncResult<bool> ssoResult = enableSSO(false, createResult.ObjValue, password);
+                                issuccess = ssoResult.Result && ssoResult.ObjValue;
+                                if (ssoResult.Result && ssoResult.ObjValue)
                                 {
                                     succeedCount++;
                                 }
                                 else
                                 {
-                                    strDescription = funcre2.Description;
+                                    strDescription = ssoResult.Description;
                                 }
                             }
                             else
@@ -285,9 +285,9 @@ namespace TALRORO.ADAgent.ViewModels
                         {
                             // Keeps the latest failure text and falls back to the generic error
                             // resource when the API gave none.
-                            if (!string.IsNullOrEmpty(funcre.Description))
+                            if (!string.IsNullOrEmpty(createResult.Description))
                             {
-                                strDescription = funcre.Description;
+                                strDescription = createResult.Description;
                             }
                             else
                             {
@@ -303,7 +303,7 @@ namespace TALRORO.ADAgent.ViewModels
                     {
                         // Runs in finally, so a report is sent for every user even after an
                         // exception. The counts are the running totals at that point.
-                        if (Apicomplete != null)
+                        if (apiComplete != null)
                         {
                             TALRORO.Common.Enums.ADActionType action = password == "" ? Common.Enums.ADActionType.Import : Common.Enums.ADActionType.ImportWithNoSSO;
                             ResultInfo resultInfo = new ResultInfo();
@@ -329,7 +329,7 @@ namespace TALRORO.ADAgent.ViewModels
                             // The per-user Result is issuccess: whether this user was counted as
                             // succeeded.
                             resultInfo.Result = issuccess;
-                            Apicomplete(resultInfo);
+                            apiComplete(resultInfo);
                         }
                     }
                 }
@@ -362,7 +362,7 @@ namespace TALRORO.ADAgent.ViewModels
         /// both return Result true.
         /// </summary>
         public void AllocateStorage(List<ADUser> lstusers, string username,string userType=null, string subGroupID = "0", Action<ResultInfo> complete = null,
-            long maxspace = MAXSPACE, long maxdownloadBytes = MAXDOWNLOADBYTES, Action<ResultInfo> Apicomplete = null)
+            long maxspace = MAXSPACE, long maxdownloadBytes = MAXDOWNLOADBYTES, Action<ResultInfo> apiComplete = null)
         {
             try
             {
@@ -379,22 +379,22 @@ namespace TALRORO.ADAgent.ViewModels
                         user.SubGroupID = subGroupID;
                         user.IsSelected = false;
                         issuccess = false;
-                        FuncResult<long> funcre = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.EditSubUsersSync(user, maxspace, maxdownloadBytes);
-                        issuccess = funcre.Result;
+                        FuncResult<long> editResult = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.EditSubUsersSync(user, maxspace, maxdownloadBytes);
+                        issuccess = editResult.Result;
                         // The allocation runs only after a successful edit. Either step's
                         // description, or the generic error text, becomes the latest failure
                         // message.
-                        if (funcre.Result)
+                        if (editResult.Result)
                         {
-                            FuncResult<bool> funcre2 = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.APIAllocateStorageSync(user.CustomerID, maxspace, maxdownloadBytes);
-                            issuccess = funcre2.Result;
-                            if (funcre2.Result)
+                            FuncResult<bool> allocateResult = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.APIAllocateStorageSync(user.CustomerID, maxspace, maxdownloadBytes);
+                            issuccess = allocateResult.Result;
+                            if (allocateResult.Result)
                             {
                                 succeedCount++;
                             }
-                            else if (!string.IsNullOrEmpty(funcre2.Description))
+                            else if (!string.IsNullOrEmpty(allocateResult.Description))
                             {
-                                strDescription = funcre2.Description;
+                                strDescription = allocateResult.Description;
                             }
                             else
                             {
@@ -403,9 +403,9 @@ namespace TALRORO.ADAgent.ViewModels
                         }
                         else
                         {
-                            if (!string.IsNullOrEmpty(funcre.Description))
+                            if (!string.IsNullOrEmpty(editResult.Description))
                             {
-                                strDescription = funcre.Description;
+                                strDescription = editResult.Description;
                             }
                             else
                             {
@@ -419,7 +419,7 @@ namespace TALRORO.ADAgent.ViewModels
                     }
                     finally
                     {
-                        if (Apicomplete != null)
+                        if (apiComplete != null)
                         {
                             ResultInfo resultInfo = new ResultInfo();
                             resultInfo.TotalCount = totalCount;
@@ -440,7 +440,7 @@ namespace TALRORO.ADAgent.ViewModels
                             {
                                 resultInfo.Name = user.Email;
                             }
-                            Apicomplete(resultInfo);
+                            apiComplete(resultInfo);
                         }
                     }
                 }
@@ -467,7 +467,7 @@ namespace TALRORO.ADAgent.ViewModels
         /// password for all. A user is counted when the call returns Result and ObjValue true. The
         /// complete parameter is required by the signature but is still null-checked.
         /// </summary>
-        public void EnableSSO(List<ADUser> lstusers, bool isEnable, string password, Action<ResultInfo> complete,Action<ResultInfo> Api_Complete=null)
+        public void EnableSSO(List<ADUser> lstusers, bool isEnable, string password, Action<ResultInfo> complete,Action<ResultInfo> apiComplete=null)
         {
             try
             {
@@ -480,15 +480,15 @@ namespace TALRORO.ADAgent.ViewModels
                     try
                     {
                         issuccess = false;
-                        FuncResult<bool> funcre2 = enableSSO(isEnable,user.CustomerID,password);
-                        issuccess = funcre2.Result && funcre2.ObjValue;
-                        if (funcre2.Result && funcre2.ObjValue)
+                        FuncResult<bool> ssoResult = enableSSO(isEnable,user.CustomerID,password);
+                        issuccess = ssoResult.Result && ssoResult.ObjValue;
+                        if (ssoResult.Result && ssoResult.ObjValue)
                         {
                             succeedCount++;
                         }
-                        else if (!string.IsNullOrEmpty(funcre2.Description))
+                        else if (!string.IsNullOrEmpty(ssoResult.Description))
                         {
-                            strDescription = funcre2.Description;
+                            strDescription = ssoResult.Description;
                         }
                         else
                         {
@@ -501,7 +501,7 @@ namespace TALRORO.ADAgent.ViewModels
                     }
                     finally
                     {
-                        if (Api_Complete != null)
+                        if (apiComplete != null)
                         {
                             // In both reports the action follows isEnable: EnableSSO or
                             // DisableSSO.
@@ -524,7 +524,7 @@ namespace TALRORO.ADAgent.ViewModels
                                 resultInfo.Name = user.Email;
                             }
                             resultInfo.Result = issuccess;
-                            Api_Complete(resultInfo);
+                            apiComplete(resultInfo);
                         }
                     }
                 }
@@ -554,22 +554,22 @@ namespace TALRORO.ADAgent.ViewModels
         /// </summary>
         private FuncResult<bool> enableSSO(bool isenable, long custid,string password)
         {
-            FuncResult<bool> funcre2 = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.APIGroupEnableSSOSync(isenable, custid, password);
-            if (!funcre2.Result || !funcre2.ObjValue)
+            FuncResult<bool> result = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.APIGroupEnableSSOSync(isenable, custid, password);
+            if (!result.Result || !result.ObjValue)
             {
-                if (string.IsNullOrEmpty(funcre2.Description))
+                if (string.IsNullOrEmpty(result.Description))
                 {
-                    funcre2.Description = TALRORO.ADAgent.Resource.AppRes.Error;
+                    result.Description = TALRORO.ADAgent.Resource.AppRes.Error;
                 }
             }
-            return funcre2;
+            return result;
         }
 
         /// <summary>
         /// Deletes each listed account by its email and counts users whose call returns Result
         /// true. A failure without a description records the DeleteFailed resource text.
         /// </summary>
-        public void DeleteUsers(List<ADUser> lstusers, Action<ResultInfo> complete = null, Action<ResultInfo> Api_Complete = null)
+        public void DeleteUsers(List<ADUser> lstusers, Action<ResultInfo> complete = null, Action<ResultInfo> apiComplete = null)
         {
             try
             {
@@ -581,15 +581,15 @@ namespace TALRORO.ADAgent.ViewModels
                     try
                     {
                         issuccess = false;
-                        FuncResult<bool> funcre = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.APIDeleteUserSync(user.Email);
-                        issuccess = funcre.Result;
-                        if (funcre.Result)
+                        FuncResult<bool> deleteResult = Singleton<TALRORO.ADAgentLibrary.APIUtil>.Instance.APIDeleteUserSync(user.Email);
+                        issuccess = deleteResult.Result;
+                        if (deleteResult.Result)
                         {
                             succeedCount++;
                         }
-                        else if (!string.IsNullOrEmpty(funcre.Description))
+                        else if (!string.IsNullOrEmpty(deleteResult.Description))
                         {
-                            strDescription = funcre.Description;
+                            strDescription = deleteResult.Description;
                         }
                         else
                         {
@@ -604,7 +604,7 @@ namespace TALRORO.ADAgent.ViewModels
                     {
                         // This is the same per-user report as in the other bulk methods, sent from
                         // finally.
-                        if (Api_Complete != null)
+                        if (apiComplete != null)
                         {
                             TALRORO.Common.Enums.ADActionType action = Common.Enums.ADActionType.Delete;
                             ResultInfo resultInfo = new ResultInfo();
@@ -625,7 +625,7 @@ namespace TALRORO.ADAgent.ViewModels
                                 resultInfo.Name = user.Email;
                             }
                             resultInfo.Result = issuccess;
-                            Api_Complete(resultInfo);
+                            apiComplete(resultInfo);
                         }
                     }
                 }

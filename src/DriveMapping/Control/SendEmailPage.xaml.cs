@@ -86,12 +86,12 @@ namespace TALRORO.DriveMapping.Control
                     CustomMsgBox.Show("Failed to send event log, please try again later. API Status Code=" + ret.status, this);
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                LogUtil.LogError(e1.Message + "---" + e1.StackTrace);
+                LogUtil.LogError(ex.Message + "---" + ex.StackTrace);
                 btnSendEmail.IsEnabled = true;
                 HideProgress();
-                CustomMsgBox.Show("Failed to send event log, please try again later. " + e1.Message, this);
+                CustomMsgBox.Show("Failed to send event log, please try again later. " + ex.Message, this);
             }
         }
 

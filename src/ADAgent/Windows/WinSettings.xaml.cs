@@ -638,8 +638,8 @@ namespace TALRORO.ADAgent.Windows
                     MessageBox.Show("You are in test mode, your logs will send to your test email (" + supportemail + ")!\rIf you want to quit test mode, just remove the 'supportEmail' in your settings.");
                 }
 
-                string title = "AD Agent Event Log  --" + WebDAVConfigHelper.Singleleton.GetValue("Username");
-                string body = "This is the event log of " + WebDAVConfigHelper.Singleleton.GetValue("Username");
+                string title = "AD Agent Event Log  --" + WebDAVConfigHelper.Singleton.GetValue("Username");
+                string body = "This is the event log of " + WebDAVConfigHelper.Singleton.GetValue("Username");
                 string logpath = LogUtil.GetLogRoot();
                 string infopath = logpath + "\\info.log";
                 string errpath = logpath + "\\err.log";
@@ -708,7 +708,7 @@ namespace TALRORO.ADAgent.Windows
             ShowProgress("Checking AD Agent Service...");
             // Existence is checked first, because asking for the running state of a service that
             // does not exist has no meaningful answer.
-            bool svcExists = ServiceSelfInstaller.isServiceIsExisted(svcName);
+            bool svcExists = ServiceSelfInstaller.ServiceExists(svcName);
             if (!svcExists)
             {
                 HideProgress();
@@ -731,7 +731,7 @@ namespace TALRORO.ADAgent.Windows
             String strResult = "";
             ShowProgress("Checking AD Agent Service...");
 
-            bool svcExists = ServiceSelfInstaller.isServiceIsExisted(svcName);
+            bool svcExists = ServiceSelfInstaller.ServiceExists(svcName);
             if (!svcExists)
             {
                 strResult = "AD Agent service does not exist, please reinstall WellaNo AD Agent software.";
@@ -764,7 +764,7 @@ namespace TALRORO.ADAgent.Windows
             String strResult = "";
             ShowProgress("Checking AD Agent Service...");
 
-            bool svcExists = ServiceSelfInstaller.isServiceIsExisted(svcName);
+            bool svcExists = ServiceSelfInstaller.ServiceExists(svcName);
             if (!svcExists)
             {
                 strResult = "AD Agent service does not exist, please reinstall WellaNo AD Agent software.";

@@ -87,7 +87,7 @@ namespace TALRORO.Common.Util
     /// </summary>
     public static class WebDAVConfigHelper
     {
-        public static ConfigHelper Singleleton
+        public static ConfigHelper Singleton
         {
             get { return ConfigHelper.Instance; }
         }

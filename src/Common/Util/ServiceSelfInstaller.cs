@@ -27,7 +27,7 @@ namespace TALRORO.Common.Util
             ManagedInstallerClass.InstallHelper(new[] { "/u", Assembly.GetEntryAssembly().Location });
         }
 
-        public static bool isServiceIsExisted(string serviceName)
+        public static bool ServiceExists(string serviceName)
         {
             return ServiceController.GetServices().Any(s => s.ServiceName == serviceName);
         }
@@ -100,7 +100,7 @@ namespace TALRORO.Common.Util
         /// </summary>
         public static void InstallAssemblyService(string serviceName, string projectName, bool isReinstall, bool isStart)
         {
-            if (isReinstall && ServiceSelfInstaller.isServiceIsExisted(serviceName))
+            if (isReinstall && ServiceSelfInstaller.ServiceExists(serviceName))
             {
                 UninstallAssemblyService(serviceName, projectName);
             }
@@ -113,7 +113,7 @@ namespace TALRORO.Common.Util
 
         public static void UninstallAssemblyService(string serviceName, string projectName)
         {
-            if (ServiceSelfInstaller.isServiceIsExisted(serviceName))
+            if (ServiceSelfInstaller.ServiceExists(serviceName))
             {
                 ServiceSelfInstaller.StopService(serviceName);
                 ManagedInstallerClass.InstallHelper(new[] { "/u", GetServicePath(projectName) });

@@ -4,7 +4,7 @@ using System.Net;
 
 namespace TALRORO.APILibrary.API
 {
-    class AsyhObject
+    class AsyncObject
     {
         public WebRequest webRequest { get; set; }
 

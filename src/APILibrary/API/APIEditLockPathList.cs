@@ -34,8 +34,8 @@ namespace TALRORO.APILibrary.API
         public override void SendRequestToServer()
         {
             string baseUrlWithSessionID = this.GetBaseUrlWithSessionID(APIURLsPool.API_LockUnlockFile, false);
-            string str = string.Format("action={0}&objPath={1}&lockType={2}&lockScope={3}&share={4}&perm={5}&timeoutInSec={6}", new object[] { Uri.EscapeDataString(this.Action), Uri.EscapeDataString(this.ObjPath), Uri.EscapeDataString(this.LockType), Uri.EscapeDataString(this.LockScope), Uri.EscapeDataString(this.Share), Uri.EscapeDataString(this.Permission), this._timeoutInSec.ToString() });
-            base.BeginSendRequest(baseUrlWithSessionID, str, null, null, null, "");
+            string query = string.Format("action={0}&objPath={1}&lockType={2}&lockScope={3}&share={4}&perm={5}&timeoutInSec={6}", new object[] { Uri.EscapeDataString(this.Action), Uri.EscapeDataString(this.ObjPath), Uri.EscapeDataString(this.LockType), Uri.EscapeDataString(this.LockScope), Uri.EscapeDataString(this.Share), Uri.EscapeDataString(this.Permission), this._timeoutInSec.ToString() });
+            base.BeginSendRequest(baseUrlWithSessionID, query, null, null, null, "");
         }
 
         protected override void EndRequestToServer(FuncResult<bool> fRet)
@@ -43,49 +43,49 @@ namespace TALRORO.APILibrary.API
             FuncResult<LockItemInfo> result = new FuncResult<LockItemInfo>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    result.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    result.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         result.Result = false;
                         string res = "";
                         this.mapResults.TryGetValue("RETURN_STATUSDESCR", out res);
-                        if (str == "1")
+                        if (statusText == "1")
                         {
                             result.Description = DictUtil.GetResource("API.NotLogOn");
                         }
-                        else if (str == "21")
+                        else if (statusText == "21")
                         {
                             result.Description = res;
                         }
-                        else if (str == "25")
+                        else if (statusText == "25")
                         {
                             result.Description = res;
                         }
-                        else if (str == "26")
+                        else if (statusText == "26")
                         {
                             result.Description = res;
                         }
-                        else if (str == "27")
+                        else if (statusText == "27")
                         {
                             result.Description = res;
                         }
-                        else if (str == "28")
+                        else if (statusText == "28")
                         {
                             result.Description = res;
                         }
-                        else if (str == "29")
+                        else if (statusText == "29")
                         {
                             result.Description = res;
                         }
-                        else if (str == "30")
+                        else if (statusText == "30")
                         {
                             result.Description = res;
                         }
-                        else if (str == "31")
+                        else if (statusText == "31")
                         {
                             result.Description = res;
                         }

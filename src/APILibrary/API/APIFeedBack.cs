@@ -23,8 +23,8 @@ namespace TALRORO.APILibrary.API
         public override void SendRequestToServer()
         {
             string url = base.GetBaseUrlWithSessionID(APIURLsPool.API_FeedBack, false, "");
-            string str2 = string.Format("Subject={0}&Recipients={1}&Msgbody={2}", Uri.EscapeDataString(this.Subjecttxt), Uri.EscapeDataString(this.Recipients), Uri.EscapeDataString(this.Msgbodytxt));
-            base.BeginSendRequest(url + "&" + str2, "", null, null, null, "");
+            string query = string.Format("Subject={0}&Recipients={1}&Msgbody={2}", Uri.EscapeDataString(this.Subjecttxt), Uri.EscapeDataString(this.Recipients), Uri.EscapeDataString(this.Msgbodytxt));
+            base.BeginSendRequest(url + "&" + query, "", null, null, null, "");
         }
 
         protected override void EndRequestToServer(TALRORO.WindowsPhoneDataEntities.MOD.FuncResult<bool> fRet)
@@ -32,23 +32,23 @@ namespace TALRORO.APILibrary.API
             FuncResult<bool> result = new FuncResult<bool>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    result.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    result.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         result.Result = false;
-                        if (str == "1")
+                        if (statusText == "1")
                         {
                             result.Description = DictUtil.GetResource("API.NotLogOn");
                         }
-                        else if (str == "60")
+                        else if (statusText == "60")
                         {
                             result.Description = DictUtil.GetResource("API.UnknowError");
                         }
-                        else if (str == "61")
+                        else if (statusText == "61")
                         {
                             result.Description = DictUtil.GetResource("API.OperationFailed");
                         }

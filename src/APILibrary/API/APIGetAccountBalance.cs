@@ -17,8 +17,8 @@ namespace TALRORO.APILibrary.API
         public override void SendRequestToServer()
         {
             string url = base.GetBaseUrlWithSessionID(APIURLsPool.API_GetAccountBalance, false, "");
-            string str2 = string.Format("action=refresh&quick={0}", this.quick);
-            base.BeginSendRequest(url + "&" + str2, "", null, null, null, "");
+            string query = string.Format("action=refresh&quick={0}", this.quick);
+            base.BeginSendRequest(url + "&" + query, "", null, null, null, "");
         }
 
         protected override void EndRequestToServer(TALRORO.WindowsPhoneDataEntities.MOD.FuncResult<bool> fRet)
@@ -26,26 +26,26 @@ namespace TALRORO.APILibrary.API
             FuncResult<AccountBalance> result = new FuncResult<AccountBalance>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    result.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    result.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         fRet.Result = false;
                         result.Description = DictUtil.GetResource("API.NotLogOn");
                     }
                     else
                     {
-                        AccountBalance balance1 = new AccountBalance();
-                        balance1.Maxspace = StringUtil.StrToLong(this.mapResults["RETURN_MAXSPACE"], (long)0);
-                        balance1.FileSpaceUsed = StringUtil.StrToLong(this.mapResults["RETURN_FILESPACEUSED"], (long)0);
-                        balance1.CashBalance = StringUtil.StrToDouble(this.mapResults["RETURN_CASHBALANCE"], 0.0);
-                        balance1.MaxdownloadBytes = StringUtil.StrToLong(this.mapResults["RETURN_MAXDOWNLOADBYTES"], (long)0);
-                        balance1.UsedDownloadBtye = StringUtil.StrToLong(this.mapResults["RETURN_USEDDOWNLOADBYTES"], (long)0);
+                        AccountBalance balance = new AccountBalance();
+                        balance.Maxspace = StringUtil.StrToLong(this.mapResults["RETURN_MAXSPACE"], 0L);
+                        balance.FileSpaceUsed = StringUtil.StrToLong(this.mapResults["RETURN_FILESPACEUSED"], 0L);
+                        balance.CashBalance = StringUtil.StrToDouble(this.mapResults["RETURN_CASHBALANCE"], 0.0);
+                        balance.MaxdownloadBytes = StringUtil.StrToLong(this.mapResults["RETURN_MAXDOWNLOADBYTES"], 0L);
+                        balance.UsedDownloadBtye = StringUtil.StrToLong(this.mapResults["RETURN_USEDDOWNLOADBYTES"], 0L);
                         result.Result = true;
-                        result.ObjValue = balance1;
+                        result.ObjValue = balance;
                     }
                 }
                 else

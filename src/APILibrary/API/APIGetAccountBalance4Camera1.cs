@@ -17,8 +17,8 @@ namespace TALRORO.APILibrary.API
         public override void SendRequestToServer()
         {
             string url = base.GetBaseUrlWithSessionID(APIURLsPool.API_GetAccountBalance4Camera, false, "");
-            string str2 = "CameraType=" + this.camtype.ToString().ToLower();
-            base.BeginSendRequest(url + "&" + str2, "", null, null, null, "");
+            string query = "CameraType=" + this.camtype.ToString().ToLower();
+            base.BeginSendRequest(url + "&" + query, "", null, null, null, "");
         }
 
         protected override void EndRequestToServer(TALRORO.WindowsPhoneDataEntities.MOD.FuncResult<bool> fRet)
@@ -26,12 +26,12 @@ namespace TALRORO.APILibrary.API
             FuncResult<AccountBalance4Camera> result = new FuncResult<AccountBalance4Camera>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    result.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    result.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         fRet.Result = false;
                         result.Description = DictUtil.GetResource("API.NotLogOn");
@@ -77,9 +77,9 @@ namespace TALRORO.APILibrary.API
             camera1.IsMotionDetection = StringUtil.StrToBool(this.mapResults["RETURN_ISMOTIONDETECTION"],false);
             camera1.IsFreePlan = StringUtil.StrToBool(this.mapResults["RETURN_ISFREEPLAN"], false);
             camera1.UserTypeWithTrial = StringUtil.StrToInt(this.mapResults["RETURN_USERTYPEWITHTRIAL"], 0);
-            string str = "";
-            this.mapResults.TryGetValue("RETURN_PASTDUE", out str);
-            camera1.PastDue = StringUtil.StrToBool(str,false);
+            string pastDue = "";
+            this.mapResults.TryGetValue("RETURN_PASTDUE", out pastDue);
+            camera1.PastDue = StringUtil.StrToBool(pastDue,false);
             fres.ObjValue = camera1;
         }
     }

@@ -17,8 +17,8 @@ namespace TALRORO.APILibrary.API
         public override void SendRequestToServer()
         {
             string url = base.GetBaseUrlWithSessionID(APIURLsPool.APIGetAvailableSpace, false, "");
-            string str2 = "SharePath=" + UriUtil.EscapeDataString(this._pathofRoot);
-            base.BeginSendRequest(url + "&" + str2, "", null, null, null, "");
+            string query = "SharePath=" + UriUtil.EscapeDataString(this._pathofRoot);
+            base.BeginSendRequest(url + "&" + query, "", null, null, null, "");
         }
 
         protected override void EndRequestToServer(TALRORO.WindowsPhoneDataEntities.MOD.FuncResult<bool> fRet)
@@ -26,19 +26,19 @@ namespace TALRORO.APILibrary.API
             FuncResult<long> result = new FuncResult<long>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    result.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    result.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         fRet.Result = false;
-                        if (str == "1")
+                        if (statusText == "1")
                         {
                             result.Description = DictUtil.GetResource("API.LogonFailed");
                         }
-                        else if (str == "2")
+                        else if (statusText == "2")
                         {
                             result.Description = DictUtil.GetResource("API.SharePathIsInvalid");
                         }
@@ -68,8 +68,8 @@ namespace TALRORO.APILibrary.API
         protected override void GetValueFromServer(FuncResult<long> fres)
         {
             base.GetValueFromServer(fres);
-            long num1 = StringUtil.StrToLong(this.mapResults["RETURN_AVAILABLESPACE"], (long)0);
-            fres.ObjValue = num1;
+            long availableSpace = StringUtil.StrToLong(this.mapResults["RETURN_AVAILABLESPACE"], 0L);
+            fres.ObjValue = availableSpace;
         }
     }
 }

@@ -30,12 +30,12 @@ namespace TALRORO.APILibrary.API
             FuncResult<List<CameraLicenses>> result = new FuncResult<List<CameraLicenses>>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    result.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    result.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         fRet.Result = false;
                         result.Description = DictUtil.GetResource("API.NotLogOn");

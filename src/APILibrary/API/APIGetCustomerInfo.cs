@@ -10,19 +10,19 @@ namespace TALRORO.APILibrary.API
         public override void SendRequestToServer()
         {
             string url = base.GetBaseUrlWithSessionID(APIURLsPool.API_GetCustomerInfo, false, "");
-            string str2 = "action=refresh";
-            base.BeginSendRequest(url + "&" + str2, "", null, null, null, "");
+            string query = "action=refresh";
+            base.BeginSendRequest(url + "&" + query, "", null, null, null, "");
         }
 
         protected override void EndRequestToServer(TALRORO.WindowsPhoneDataEntities.MOD.FuncResult<bool> fRet)
         {
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         fRet.Result = false;
                         fRet.Description = DictUtil.GetResource("API.NotLogOn");
@@ -32,7 +32,7 @@ namespace TALRORO.APILibrary.API
                         ICustomers customer1 = new TALRORO.WindowsPhoneDataEntities.MOD.Customers();
                         try
                         {
-                            customer1.CustomerID = StringUtil.StrToLong(this.mapResults["RETURN_CUSTOMERID"], (long)0);
+                            customer1.CustomerID = StringUtil.StrToLong(this.mapResults["RETURN_CUSTOMERID"], 0L);
                             customer1.Username = this.mapResults["RETURN_USERNAME"];
                             customer1.Password = this.mapResults["RETURN_PASSWORD"];
                             customer1.EmailAddress = this.mapResults["RETURN_EMAIL"];
@@ -48,7 +48,7 @@ namespace TALRORO.APILibrary.API
                             customer1.CellPhoneNumber = this.mapResults["RETURN_CELLPHONENUMBER"];
                             customer1.ReferalID = this.mapResults["RETURN_REFERALID"];
                             customer1.UserType = this.mapResults["RETURN_USERTYPE"];
-                            customer1.ParentID = StringUtil.StrToLong(this.mapResults["RETURN_PARENTID"], (long)0);
+                            customer1.ParentID = StringUtil.StrToLong(this.mapResults["RETURN_PARENTID"], 0L);
                             customer1.CreatedTime = StringUtil.StrToDate(this.mapResults["RETURN_CREATEDTIME"]).ToLocalTime();
                         }
                         catch (Exception exception)

@@ -17,8 +17,8 @@ namespace TALRORO.APILibrary.API
         public override void SendRequestToServer()
         {
             string url = base.GetBaseUrlWithSessionID(APIURLsPool.API_GetFileDetail, false, "");
-            string str2 = string.Format("filePath={0}", Uri.EscapeDataString(this.FilePath));
-            base.BeginSendRequest(url + "&" + str2, "", null, null, null, "");
+            string query = string.Format("filePath={0}", Uri.EscapeDataString(this.FilePath));
+            base.BeginSendRequest(url + "&" + query, "", null, null, null, "");
         }
 
         protected override void EndRequestToServer(TALRORO.WindowsPhoneDataEntities.MOD.FuncResult<bool> fRet)
@@ -26,27 +26,27 @@ namespace TALRORO.APILibrary.API
             FuncResult<ObjItemBase> result = new FuncResult<ObjItemBase>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    result.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    result.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         result.Result = false;
-                        if (str == "1")
+                        if (statusText == "1")
                         {
                             result.Description = DictUtil.GetResource("API.NotLogOn");
                         }
-                        else if (str == "2")
+                        else if (statusText == "2")
                         {
                             result.Description = DictUtil.GetResource("API.File_NotFind");
                         }
-                        else if (str == "4")
+                        else if (statusText == "4")
                         {
                             result.Description = DictUtil.GetResource("API.File_Denied");
                         }
-                        else if (str == "5")
+                        else if (statusText == "5")
                         {
                             result.Description = DictUtil.GetResource("API.File_LoadFailed");
                         }
@@ -54,21 +54,21 @@ namespace TALRORO.APILibrary.API
                     else
                     {
                         ObjItemBase base1 = new ObjItemBase();
-                        base1.ObjID = StringUtil.StrToLong(this.mapResults["RETURN_FILEID"], (long)0);
-                        base1.CustomerID = StringUtil.StrToLong(this.mapResults["RETURN_CUSTOMERID"], (long)0);
+                        base1.ObjID = StringUtil.StrToLong(this.mapResults["RETURN_FILEID"], 0L);
+                        base1.CustomerID = StringUtil.StrToLong(this.mapResults["RETURN_CUSTOMERID"], 0L);
                         base1.Uid = base1.CustomerID;
                         base1.ObjName = this.mapResults["RETURN_FILENAME"];
                         base1.ObjCaption = this.mapResults["RETURN_FILECAPTION"];
                         base1.ObjDescr = this.mapResults["RETURN_FILEDESCR"];
                         base1.CreateTime = StringUtil.StrToDate(this.mapResults["RETURN_CREATETIME"]).ToLocalTime();
                         base1.ModifyTime = StringUtil.StrToDate(this.mapResults["RETURN_MODIFYTIME"]).ToLocalTime();
-                        base1.ObjSize = StringUtil.StrToLong(this.mapResults["RETURN_FILESIZE"], (long)0);
+                        base1.ObjSize = StringUtil.StrToLong(this.mapResults["RETURN_FILESIZE"], 0L);
                         base1.ObjPath = this.FilePath;
                         base1.ParentID = FileSystemUtil.GetParnetFolderPath(this.FilePath).GetHashCode();
                         base1.ObjType = 1;
-                        base1.PhotoWidth = StringUtil.StrToLong(this.mapResults["RETURN_PHOTOWIDTH"], (long)0);
-                        base1.PhotoHeight = StringUtil.StrToLong(this.mapResults["RETURN_PHOTOHEIGHT"], (long)0);
-                        base1.CreatorID = StringUtil.StrToLong(this.mapResults["RETURN_CREATORID"], (long)0);
+                        base1.PhotoWidth = StringUtil.StrToLong(this.mapResults["RETURN_PHOTOWIDTH"], 0L);
+                        base1.PhotoHeight = StringUtil.StrToLong(this.mapResults["RETURN_PHOTOHEIGHT"], 0L);
+                        base1.CreatorID = StringUtil.StrToLong(this.mapResults["RETURN_CREATORID"], 0L);
                         base1.Md5Code = this.mapResults["RETURN_MD5CODE"];
                         result.Result = true;
                         result.ObjValue = base1;

@@ -82,23 +82,23 @@ namespace TALRORO.APILibrary.API
             FuncResult<List<ObjItemBase>> fres = new FuncResult<List<ObjItemBase>>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    fres.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    fres.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         fres.Result = false;
-                        if (str == "1")
+                        if (statusText == "1")
                         {
                             fres.Description = DictUtil.GetResource("API.NotLogOn");
                         }
-                        else if (str == "3")
+                        else if (statusText == "3")
                         {
                             fres.Description = DictUtil.GetResource("API.FolderList_NullParent");
                         }
-                        else if (str =="5")
+                        else if (statusText =="5")
                         {
                             fres.Description = "Folder not modified.";
                         }
@@ -129,57 +129,57 @@ namespace TALRORO.APILibrary.API
         {
             var dtstart=System.DateTime.Now;
             base.GetValueFromServer(fres);
-            int num = 0;
+            int count = 0;
             string key = "RETURN_OBJNAME_NUM";
             if (this.mapResults.ContainsKey(key))
             {
-                num = TALRORO.Common.Util.StringUtil.StrToInt(this.mapResults[key], 0);
+                count = TALRORO.Common.Util.StringUtil.StrToInt(this.mapResults[key], 0);
             }
-            string str2 = "";
+            string keySuffix = "";
             string prefix = "RETURN_";
             List<ObjItemBase> list = new List<ObjItemBase>();
-            for (int i = 0; i <= num; i++)
+            for (int i = 0; i <= count; i++)
             {
                 if (i == 0)
                 {
-                    str2 = "";
+                    keySuffix = "";
                 }
                 else
                 {
-                    str2 = "_" + i.ToString();
+                    keySuffix = "_" + i.ToString();
                 }
-                string str3;
-                if (this.mapResults.TryGetValue(prefix + "OBJPATH" + str2, out str3)
-                    && (_returnParentFolder || (str3.Replace(" ", "") != "" && (str3.Replace(" ", "").CompareTo( this.mParentpath.Replace(" ", ""))!=0 && str3.Replace(" ", "").CompareTo(this.mParentpath.Replace(" ", "")+"\\")!=0))))
+                string objPath;
+                if (this.mapResults.TryGetValue(prefix + "OBJPATH" + keySuffix, out objPath)
+                    && (_returnParentFolder || (objPath.Replace(" ", "") != "" && (objPath.Replace(" ", "").CompareTo( this.mParentpath.Replace(" ", ""))!=0 && objPath.Replace(" ", "").CompareTo(this.mParentpath.Replace(" ", "")+"\\")!=0))))
                 {
                     ObjItemBase item = new ObjItemBase();
                     try
                     {
-                        item.ObjID = StringUtil.StrToLong(this.mapResults[prefix+"OBJID" + str2], 0L);
+                        item.ObjID = StringUtil.StrToLong(this.mapResults[prefix+"OBJID" + keySuffix], 0L);
                         string objName;
-                        if (!this.mapResults.TryGetValue(prefix+"OBJNAME" + str2, out objName))
+                        if (!this.mapResults.TryGetValue(prefix+"OBJNAME" + keySuffix, out objName))
                         {
                             continue;
                         }
                         item.ObjName = objName;
-                        if ((str3 != @"\") && (str3 != @"\\") && str3.EndsWith(@"\"))
+                        if ((objPath != @"\") && (objPath != @"\\") && objPath.EndsWith(@"\"))
                         {
-                            item.ObjPath = str3.Remove(str3.Length - 1);
+                            item.ObjPath = objPath.Remove(objPath.Length - 1);
                         }
                         else
                         {
-                            item.ObjPath = str3;
+                            item.ObjPath = objPath;
                         }
-                        item.ObjType = StringUtil.StrToInt(this.mapResults[prefix + "OBJTYPE" + str2], 0);
-                        item.ObjSize = StringUtil.StrToLong(this.mapResults[prefix+"OBJSIZE" + str2], 0L);
-                        item.SubFilesCount = StringUtil.StrToInt(this.mapResults[prefix + "SUBFILESCOUNT" + str2], 0);
-                        item.SubFolderCount = StringUtil.StrToInt(this.mapResults[prefix + "SUBFOLDERSCOUNT" + str2], 0);
-                        item.ModifyTime = StringUtil.UTCStringFullToDate(this.mapResults[prefix + "MODIFYTIME" + str2]);
-                        item.ShareID = StringUtil.StrToLong(this.mapResults[prefix + "SHAREID" + str2], 0L);
-                        item.Permission = StringUtil.StrToDouble(this.mapResults[prefix + "PERMISSIONID" + str2], 0.0);
-                        item.Md5Code = this.mapResults[prefix + "MD5CODE" + str2] ?? "";
-                        item.CreatorID = StringUtil.StrToLong(this.mapResults[prefix + "CREATEID" + str2], 0L);
-                        item.CreateTime = StringUtil.UTCStringFullToDate(this.mapResults[prefix + "CREATETIME" + str2]);
+                        item.ObjType = StringUtil.StrToInt(this.mapResults[prefix + "OBJTYPE" + keySuffix], 0);
+                        item.ObjSize = StringUtil.StrToLong(this.mapResults[prefix+"OBJSIZE" + keySuffix], 0L);
+                        item.SubFilesCount = StringUtil.StrToInt(this.mapResults[prefix + "SUBFILESCOUNT" + keySuffix], 0);
+                        item.SubFolderCount = StringUtil.StrToInt(this.mapResults[prefix + "SUBFOLDERSCOUNT" + keySuffix], 0);
+                        item.ModifyTime = StringUtil.UTCStringFullToDate(this.mapResults[prefix + "MODIFYTIME" + keySuffix]);
+                        item.ShareID = StringUtil.StrToLong(this.mapResults[prefix + "SHAREID" + keySuffix], 0L);
+                        item.Permission = StringUtil.StrToDouble(this.mapResults[prefix + "PERMISSIONID" + keySuffix], 0.0);
+                        item.Md5Code = this.mapResults[prefix + "MD5CODE" + keySuffix] ?? "";
+                        item.CreatorID = StringUtil.StrToLong(this.mapResults[prefix + "CREATEID" + keySuffix], 0L);
+                        item.CreateTime = StringUtil.UTCStringFullToDate(this.mapResults[prefix + "CREATETIME" + keySuffix]);
                         string parentPath = "";
                         if (!string.IsNullOrEmpty(item.ObjPath))
                         {
@@ -205,7 +205,7 @@ namespace TALRORO.APILibrary.API
            TimeSpan ts= dtn.Subtract(dtstart);
             if (ts.TotalSeconds > 1)
             {
-                LogUtil.LogPerf(string.Format("API GetFolderFileList-GetValueFromServer-Records: {0}; cost={1}ms", num, ts.TotalMilliseconds));
+                LogUtil.LogPerf(string.Format("API GetFolderFileList-GetValueFromServer-Records: {0}; cost={1}ms", count, ts.TotalMilliseconds));
             }
             fres.ObjValue = list;
         }

@@ -16,9 +16,9 @@ namespace TALRORO.APILibrary.API
 
         public override void SendRequestToServer()
         {
-            string str = base.GetBaseUrlWithSessionID(APIURLsPool.API_GetFolderDetail, false);
-            string str2 = string.Format("folderPath={0}", Uri.EscapeDataString(this.FolderPath));
-            base.BeginSendRequest(str + "&" + str2, "", null, null, null, "");
+            string url = base.GetBaseUrlWithSessionID(APIURLsPool.API_GetFolderDetail, false);
+            string query = string.Format("folderPath={0}", Uri.EscapeDataString(this.FolderPath));
+            base.BeginSendRequest(url + "&" + query, "", null, null, null, "");
         }
 
         protected override void EndRequestToServer(FuncResult<bool> fRet)
@@ -26,31 +26,31 @@ namespace TALRORO.APILibrary.API
             FuncResult<ObjItemBase> fres = new FuncResult<ObjItemBase>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    fres.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    fres.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         fres.Result = false;
-                        if (str == "1")
+                        if (statusText == "1")
                         {
                             fres.Description = DictUtil.GetResource("API.NotLogOn");
                         }
-                        else if (str == "2")
+                        else if (statusText == "2")
                         {
                             fres.Description = DictUtil.GetResource("API.Folder_NotFind");
                         }
-                        else if (str == "4")
+                        else if (statusText == "4")
                         {
                             fres.Description = DictUtil.GetResource("API.Folder_Denied");
                         }
-                        else if (str == "5")
+                        else if (statusText == "5")
                         {
                             fres.Description = DictUtil.GetResource("API.Folder_LoadFailed");
                         }
-                        else if (str == "7")
+                        else if (statusText == "7")
                         {
                             fres.Description = DictUtil.GetResource("API.Folder_NullInfo");
                         }

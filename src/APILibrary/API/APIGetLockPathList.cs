@@ -29,23 +29,23 @@ namespace TALRORO.APILibrary.API
             FuncResult<List<LockItemInfo>> fres = new FuncResult<List<LockItemInfo>>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    fres.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    fres.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         fres.Result = false;
-                        if (str == "1")
+                        if (statusText == "1")
                         {
                             fres.Description = DictUtil.GetResource("API.NotLogOn");
                         }
-                        else if (str == "2")
+                        else if (statusText == "2")
                         {
                             fres.Description = "Failed";
                         }
-                        else if (str == "30")
+                        else if (statusText == "30")
                         {
                             fres.Description = "No file was Locked";
                         }
@@ -75,44 +75,44 @@ namespace TALRORO.APILibrary.API
         protected override void GetValueFromServer(FuncResult<List<LockItemInfo>> fres)
         {
             base.GetValueFromServer(fres);
-            int num = 0;
+            int count = 0;
             string key = "RETURN_OBJNAME_NUM";
             if (this.mapResults.ContainsKey(key))
             {
-                num = TALRORO.Common.Util.StringUtil.StrToInt(this.mapResults[key], 0);
+                count = TALRORO.Common.Util.StringUtil.StrToInt(this.mapResults[key], 0);
             }
-            string str2 = "";
+            string keySuffix = "";
             List<LockItemInfo> list = new List<LockItemInfo>();
-            for (int i = 0; i <= num; i++)
+            for (int i = 0; i <= count; i++)
             {
                 if (i == 0)
                 {
-                    str2 = "";
+                    keySuffix = "";
                 }
                 else
                 {
-                    str2 = "_" + i.ToString();
+                    keySuffix = "_" + i.ToString();
                 }
-                string str3;
-                if (this.mapResults.TryGetValue("RETURN_OBJPATH" + str2, out str3))
+                string objPath;
+                if (this.mapResults.TryGetValue("RETURN_OBJPATH" + keySuffix, out objPath))
                 {
                     LockItemInfo item = new LockItemInfo();
                     try
                     {
-                        item.ObjName =this.mapResults["RETURN_OBJNAME" + str2];
-                        item.ObjPath = this.mapResults["RETURN_OBJPATH" + str2];
+                        item.ObjName =this.mapResults["RETURN_OBJNAME" + keySuffix];
+                        item.ObjPath = this.mapResults["RETURN_OBJPATH" + keySuffix];
                         if (!item.ObjPath.EndsWith(item.ObjName, StringComparison.OrdinalIgnoreCase))
                         {
                             item.ObjPath = item.ObjPath + (item.ObjPath.EndsWith(@"\", StringComparison.OrdinalIgnoreCase) ? "" : @"\") + item.ObjName;
                         }
-                        item.ObjOwner =this.mapResults["RETURN_OBJOWNER" + str2];
-                        item.ObjLockTime = StringUtil.StrToDate(this.mapResults["RETURN_OBJLOCKTIME" + str2]).ToLocalTime();
-                        item.ObjExpirationTime = StringUtil.StrToDate(this.mapResults["RETURN_OBJEXPIREATIONTIME" + str2]).ToLocalTime();
-                        item.ObjType = this.mapResults["RETURN_OBJTYPE" + str2];
-                        item.ObjLockedBy = this.mapResults["RETURN_OBJLOCKEDBY" + str2];
-                        item.ObjOwnerName = this.mapResults["RETURN_OBJOWNERNAME" + str2];
-                        item.ObjLockType = this.mapResults["RETURN_OBJLOCKTYPE" + str2];
-                        item.ObjLockScope = this.mapResults["RETURN_OBJLOCKSCROPE" + str2];
+                        item.ObjOwner =this.mapResults["RETURN_OBJOWNER" + keySuffix];
+                        item.ObjLockTime = StringUtil.StrToDate(this.mapResults["RETURN_OBJLOCKTIME" + keySuffix]).ToLocalTime();
+                        item.ObjExpirationTime = StringUtil.StrToDate(this.mapResults["RETURN_OBJEXPIREATIONTIME" + keySuffix]).ToLocalTime();
+                        item.ObjType = this.mapResults["RETURN_OBJTYPE" + keySuffix];
+                        item.ObjLockedBy = this.mapResults["RETURN_OBJLOCKEDBY" + keySuffix];
+                        item.ObjOwnerName = this.mapResults["RETURN_OBJOWNERNAME" + keySuffix];
+                        item.ObjLockType = this.mapResults["RETURN_OBJLOCKTYPE" + keySuffix];
+                        item.ObjLockScope = this.mapResults["RETURN_OBJLOCKSCROPE" + keySuffix];
                         
 
                     }

@@ -37,22 +37,22 @@ namespace TALRORO.APILibrary.API
             FuncResult<Customers> fres = new FuncResult<Customers>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    fres.status = int.Parse(str);
-                    if (str != "0")
+                    fres.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
-                        string str2 = "";
-                        this.mapResults.TryGetValue("RETURN_STATUSDESCR", out str2);
+                        string statusDescr = "";
+                        this.mapResults.TryGetValue("RETURN_STATUSDESCR", out statusDescr);
                         fres.Result = false;
-                        if (str == "21")
+                        if (statusText == "21")
                         {
                             fres.Description = DictUtil.GetResource("API.NotActivated");
                         }
-                        else if (!string.IsNullOrEmpty(str2))
+                        else if (!string.IsNullOrEmpty(statusDescr))
                         {
-                            fres.Description = str2;
+                            fres.Description = statusDescr;
                         }
                         else
                         {
@@ -84,20 +84,20 @@ namespace TALRORO.APILibrary.API
         protected override void GetValueFromServer(FuncResult<Customers> fres)
         {
             base.GetValueFromServer(fres);
-            string str = (string)this.mapResults["RETURN_SESSIONID"];
-            string sParentID = (string)this.mapResults["RETURN_PARENTID"];
-            string str2 = (string)this.mapResults["RETURN_CUSTOMERID"];
-            string str3 = (string)this.mapResults["RETURN_USERTYPE"];
-            string str4 = (string)this.mapResults["RETURN_STATUSDESCR"];
+            string sessionID = this.mapResults["RETURN_SESSIONID"];
+            string sParentID = this.mapResults["RETURN_PARENTID"];
+            string customerID = this.mapResults["RETURN_CUSTOMERID"];
+            string userType = this.mapResults["RETURN_USERTYPE"];
+            string statusDescr = this.mapResults["RETURN_STATUSDESCR"];
             Customers customers = new Customers();
-            customers.CustomerID = StringUtil.StrToLong(str2, 0L);
+            customers.CustomerID = StringUtil.StrToLong(customerID, 0L);
             customers.ParentID = StringUtil.StrToLong(sParentID, 0L);
-            customers.Username = (string)this.mapResults["RETURN_USERNAME"];
+            customers.Username = this.mapResults["RETURN_USERNAME"];
             customers.Password = this.mPassword;
-            customers.UserType = str3;
-            customers.SesID = str;
+            customers.UserType = userType;
+            customers.SesID = sessionID;
             WellaNoSystem.Instance.Customer = customers;
-            WellaNoSystem.Instance.SessionID = str;
+            WellaNoSystem.Instance.SessionID = sessionID;
             fres.ObjValue = customers;
         }
 

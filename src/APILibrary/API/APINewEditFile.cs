@@ -32,27 +32,27 @@ namespace TALRORO.APILibrary.API
             FuncResult<bool> fres = new FuncResult<bool>();
             if (fRet.Result)
             {
-                string str = "";
-                if (this.mapResults.TryGetValue("RETURN_STATUS", out str))
+                string statusText = "";
+                if (this.mapResults.TryGetValue("RETURN_STATUS", out statusText))
                 {
-                    fres.status = int.Parse(str);
-                    fRet.status = int.Parse(str);
-                    if (str != "0")
+                    fres.status = int.Parse(statusText);
+                    fRet.status = int.Parse(statusText);
+                    if (statusText != "0")
                     {
                         fres.Result = false;
-                        if (str == "4")
+                        if (statusText == "4")
                         {
                             fres.Description = DictUtil.GetResource("API.File_NotFind");
                         }
-                        else if (str == "8")
+                        else if (statusText == "8")
                         {
                             fres.Description = DictUtil.GetResource("API.Permission");
                         }
-                        else if (str == "11")
+                        else if (statusText == "11")
                         {
                             fres.Description = DictUtil.GetResource("API.EditFile_Duplicate");
                         }
-                        else if (str == "9")
+                        else if (statusText == "9")
                         {
                             fres.Description = DictUtil.GetResource("API.Edit_UpdataFailed");
                         }

@@ -93,19 +93,19 @@ namespace TALRORO.APILibrary.API
                     else
                     {
                         result.Result = true;
-                        LockItemInfo info1 = new LockItemInfo();
-                        info1.ObjName = this.mapResults["RETURN_OBJNAME"];
-                        info1.ObjPath = this.mapResults["RETURN_OBJPATH"];
-                        info1.ObjOwner = this.mapResults["RETURN_OBJOWNER"];
-                        info1.ObjLockTime = StringUtil.StrToDate(this.mapResults["RETURN_OBJLOCKTIME"]).ToLocalTime();
-                        info1.ObjExpirationTime = StringUtil.StrToDate(this.mapResults["RETURN_OBJEXPIREATIONTIME"]).ToLocalTime();
-                        info1.ObjType = this.mapResults["RETURN_OBJTYPE"];
-                        info1.ObjLockedBy = this.mapResults["RETURN_OBJLOCKEDBY"];
-                        info1.ObjOwnerName = this.mapResults["RETURN_OBJOWNERNAME"];
-                        info1.ObjLockType = this.mapResults["RETURN_OBJLOCKTYPE"];
-                        info1.ObjLockScope = this.mapResults["RETURN_OBJLOCKSCROPE"];
-                        info1.LockToken = this.mapResults["RETURN_OBJLOCKTOKEN"];
-                        result.ObjValue = info1;
+                        LockItemInfo lockInfo = new LockItemInfo();
+                        lockInfo.ObjName = this.mapResults["RETURN_OBJNAME"];
+                        lockInfo.ObjPath = this.mapResults["RETURN_OBJPATH"];
+                        lockInfo.ObjOwner = this.mapResults["RETURN_OBJOWNER"];
+                        lockInfo.ObjLockTime = StringUtil.StrToDate(this.mapResults["RETURN_OBJLOCKTIME"]).ToLocalTime();
+                        lockInfo.ObjExpirationTime = StringUtil.StrToDate(this.mapResults["RETURN_OBJEXPIREATIONTIME"]).ToLocalTime();
+                        lockInfo.ObjType = this.mapResults["RETURN_OBJTYPE"];
+                        lockInfo.ObjLockedBy = this.mapResults["RETURN_OBJLOCKEDBY"];
+                        lockInfo.ObjOwnerName = this.mapResults["RETURN_OBJOWNERNAME"];
+                        lockInfo.ObjLockType = this.mapResults["RETURN_OBJLOCKTYPE"];
+                        lockInfo.ObjLockScope = this.mapResults["RETURN_OBJLOCKSCROPE"];
+                        lockInfo.LockToken = this.mapResults["RETURN_OBJLOCKTOKEN"];
+                        result.ObjValue = lockInfo;
                     }
                 }
                 else

@@ -29,32 +29,32 @@ namespace TALRORO.APILibrary.API
                     }
                     else
                     {
-                        ICustomers customer1 = new TALRORO.WindowsPhoneDataEntities.MOD.Customers();
+                        ICustomers customer = new TALRORO.WindowsPhoneDataEntities.MOD.Customers();
                         try
                         {
-                            customer1.CustomerID = StringUtil.StrToLong(this.mapResults["RETURN_CUSTOMERID"], 0L);
-                            customer1.Username = this.mapResults["RETURN_USERNAME"];
-                            customer1.Password = this.mapResults["RETURN_PASSWORD"];
-                            customer1.EmailAddress = this.mapResults["RETURN_EMAIL"];
-                            customer1.FirstName = this.mapResults["RETURN_FIRSTNAME"];
-                            customer1.LastName = this.mapResults["RETURN_LASTNAME"];
-                            customer1.AddressLine1 = this.mapResults["RETURN_ADDRESSLINE1"];
-                            customer1.AddressLine2 = this.mapResults["RETURN_ADDRESSLINE2"];
-                            customer1.City = this.mapResults["RETURN_CITY"];
-                            customer1.Stated = this.mapResults["RETURN_STATEID"];
-                            customer1.Zip = this.mapResults["RETURN_ZIP"];
-                            customer1.CountryID = this.mapResults["RETURN_COUNTRYID"];
-                            customer1.HomePhoneNumber = this.mapResults["RETURN_HOMEPHONENUMBER"];
-                            customer1.CellPhoneNumber = this.mapResults["RETURN_CELLPHONENUMBER"];
-                            customer1.ReferalID = this.mapResults["RETURN_REFERALID"];
-                            customer1.UserType = this.mapResults["RETURN_USERTYPE"];
-                            customer1.ParentID = StringUtil.StrToLong(this.mapResults["RETURN_PARENTID"], 0L);
-                            customer1.CreatedTime = StringUtil.StrToDate(this.mapResults["RETURN_CREATEDTIME"]).ToLocalTime();
+                            customer.CustomerID = StringUtil.StrToLong(this.mapResults["RETURN_CUSTOMERID"], 0L);
+                            customer.Username = this.mapResults["RETURN_USERNAME"];
+                            customer.Password = this.mapResults["RETURN_PASSWORD"];
+                            customer.EmailAddress = this.mapResults["RETURN_EMAIL"];
+                            customer.FirstName = this.mapResults["RETURN_FIRSTNAME"];
+                            customer.LastName = this.mapResults["RETURN_LASTNAME"];
+                            customer.AddressLine1 = this.mapResults["RETURN_ADDRESSLINE1"];
+                            customer.AddressLine2 = this.mapResults["RETURN_ADDRESSLINE2"];
+                            customer.City = this.mapResults["RETURN_CITY"];
+                            customer.Stated = this.mapResults["RETURN_STATEID"];
+                            customer.Zip = this.mapResults["RETURN_ZIP"];
+                            customer.CountryID = this.mapResults["RETURN_COUNTRYID"];
+                            customer.HomePhoneNumber = this.mapResults["RETURN_HOMEPHONENUMBER"];
+                            customer.CellPhoneNumber = this.mapResults["RETURN_CELLPHONENUMBER"];
+                            customer.ReferalID = this.mapResults["RETURN_REFERALID"];
+                            customer.UserType = this.mapResults["RETURN_USERTYPE"];
+                            customer.ParentID = StringUtil.StrToLong(this.mapResults["RETURN_PARENTID"], 0L);
+                            customer.CreatedTime = StringUtil.StrToDate(this.mapResults["RETURN_CREATEDTIME"]).ToLocalTime();
                         }
                         catch (Exception exception)
                         {
                         }
-                        WellaNoSystem.Instance.Customer = customer1;
+                        WellaNoSystem.Instance.Customer = customer;
                     }
                 }
                 else

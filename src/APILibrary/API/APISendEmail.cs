@@ -53,7 +53,7 @@ namespace TALRORO.APILibrary.API
                 sbBodyParts.Append(UriUtil.EscapeDataString(strbody));
             }
 
-            string strbody2 = string.Format("msgBody={0}", sbBodyParts);
+            string bodyParameter = string.Format("msgBody={0}", sbBodyParts);
 
 
             if (!string.IsNullOrEmpty(clientType))
@@ -68,7 +68,7 @@ namespace TALRORO.APILibrary.API
                    , clientType
                    , removefooter
                    
-                   ), strbody2, null, null, null);
+                   ), bodyParameter, null, null, null);
         }
         protected override void EndRequestToServer(FuncResult<bool> fRet)
         {

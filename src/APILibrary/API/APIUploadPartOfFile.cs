@@ -61,8 +61,8 @@ namespace TALRORO.APILibrary.API
             ReqCancellation = reqCancellation;
             cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(reqCancellation);
 
-            UploadFileInfo file0 = mFiles[0];
-            newProInfo = new ProgressInfo(file0.FileStreamReader.Length) { CurrObjName = file0.FileName };
+            UploadFileInfo firstFile = mFiles[0];
+            newProInfo = new ProgressInfo(firstFile.FileStreamReader.Length) { CurrObjName = firstFile.FileName };
         }
 
         /// <summary>
@@ -507,14 +507,14 @@ namespace TALRORO.APILibrary.API
 
                         // The position may change if upload request has already be sent;
                         // have to adjust the progress
-                        UploadFileInfo file0 = files[0];
-                        long progressOffset = file0.FileStreamReader.Position;
+                        UploadFileInfo firstFile = files[0];
+                        long progressOffset = firstFile.FileStreamReader.Position;
                         if (fileUploadProgress != null)
                         {
                             fileUploadProgress(new ProgressInfo() { DoneSize = -1 * progressOffset, DoneThisTime = -1 * progressOffset });
                         }
 
-                        file0.FileStreamReader.Seek(0, SeekOrigin.Begin);
+                        firstFile.FileStreamReader.Seek(0, SeekOrigin.Begin);
 
                         Thread.Sleep(sleepTime);
                         // retry it

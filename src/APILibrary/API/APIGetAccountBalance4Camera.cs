@@ -5,11 +5,11 @@ namespace TALRORO.APILibrary.API
     using TALRORO.Common.Util;
     using TALRORO.WindowsPhoneDataEntities.MOD;
 
-    public class APIGetAccountBalance4Camera1 : APIBase<AccountBalance4Camera>
+    public class APIGetAccountBalance4Camera : APIBase<AccountBalance4Camera>
     {
         private string camtype;
 
-        public APIGetAccountBalance4Camera1(string cameratype)
+        public APIGetAccountBalance4Camera(string cameratype)
         {
             this.camtype = cameratype;
         }
@@ -61,26 +61,26 @@ namespace TALRORO.APILibrary.API
         protected override void GetValueFromServer(FuncResult<AccountBalance4Camera> fres)
         {
             base.GetValueFromServer(fres);
-            AccountBalance4Camera camera1 = new AccountBalance4Camera();
-            camera1.Cash = StringUtil.StrToDouble(this.mapResults["RETURN_CASHBALANCE"], 0.0);
-            camera1.Name = this.mapResults["RETURN_USERNAME"];
-            camera1.Email = this.mapResults["RETURN_EMAIL"];
-            camera1.UserType = this.mapResults["RETURN_USERTYPE"];
-            camera1.LicenceSum = StringUtil.StrToInt(this.mapResults["RETURN_MAXINUMCAMERALICENCES"], 0);
-            camera1.LicenceUsed = StringUtil.StrToInt(this.mapResults["RETURN_USEDCAMERALICENSES"], 0);
-            camera1.Resolution = this.mapResults["RETURN_RESOLUTION"];
-            camera1.Retention = this.mapResults["RETURN_RETENTION"];
-            camera1.Framerate = StringUtil.StrToDouble(this.mapResults["RETURN_FREQUENCY"], 1000);
-            camera1.ExpirationDate = this.mapResults["RETURN_EXPIRATIONDATE"];
-            camera1.VideoUploadFrequency = StringUtil.StrToInt(this.mapResults["RETURN_VIDEOUPLOADFREQUENCY"], 60);
-            camera1.VideoClipDuration = StringUtil.StrToInt(this.mapResults["RETURN_VIDEOCLIPDURATION"], 60);
-            camera1.IsMotionDetection = StringUtil.StrToBool(this.mapResults["RETURN_ISMOTIONDETECTION"],false);
-            camera1.IsFreePlan = StringUtil.StrToBool(this.mapResults["RETURN_ISFREEPLAN"], false);
-            camera1.UserTypeWithTrial = StringUtil.StrToInt(this.mapResults["RETURN_USERTYPEWITHTRIAL"], 0);
+            AccountBalance4Camera balance = new AccountBalance4Camera();
+            balance.Cash = StringUtil.StrToDouble(this.mapResults["RETURN_CASHBALANCE"], 0.0);
+            balance.Name = this.mapResults["RETURN_USERNAME"];
+            balance.Email = this.mapResults["RETURN_EMAIL"];
+            balance.UserType = this.mapResults["RETURN_USERTYPE"];
+            balance.LicenceSum = StringUtil.StrToInt(this.mapResults["RETURN_MAXINUMCAMERALICENCES"], 0);
+            balance.LicenceUsed = StringUtil.StrToInt(this.mapResults["RETURN_USEDCAMERALICENSES"], 0);
+            balance.Resolution = this.mapResults["RETURN_RESOLUTION"];
+            balance.Retention = this.mapResults["RETURN_RETENTION"];
+            balance.Framerate = StringUtil.StrToDouble(this.mapResults["RETURN_FREQUENCY"], 1000);
+            balance.ExpirationDate = this.mapResults["RETURN_EXPIRATIONDATE"];
+            balance.VideoUploadFrequency = StringUtil.StrToInt(this.mapResults["RETURN_VIDEOUPLOADFREQUENCY"], 60);
+            balance.VideoClipDuration = StringUtil.StrToInt(this.mapResults["RETURN_VIDEOCLIPDURATION"], 60);
+            balance.IsMotionDetection = StringUtil.StrToBool(this.mapResults["RETURN_ISMOTIONDETECTION"],false);
+            balance.IsFreePlan = StringUtil.StrToBool(this.mapResults["RETURN_ISFREEPLAN"], false);
+            balance.UserTypeWithTrial = StringUtil.StrToInt(this.mapResults["RETURN_USERTYPEWITHTRIAL"], 0);
             string pastDue = "";
             this.mapResults.TryGetValue("RETURN_PASTDUE", out pastDue);
-            camera1.PastDue = StringUtil.StrToBool(pastDue,false);
-            fres.ObjValue = camera1;
+            balance.PastDue = StringUtil.StrToBool(pastDue,false);
+            fres.ObjValue = balance;
         }
     }
 }

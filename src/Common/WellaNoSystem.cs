@@ -26,7 +26,7 @@ namespace TALRORO.Common
         string CountryID { get; set; }
         string HomePhoneNumber { get; set; }
         string CellPhoneNumber { get; set; }
-        string Stated { get; set; }
+        string StateID { get; set; }
         string ReferalID { get; set; }
         string SubGroupID { get; set; }
         DateTime CreatedTime { get; set; }

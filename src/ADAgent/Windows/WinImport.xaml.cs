@@ -200,7 +200,7 @@ namespace TALRORO.ADAgent.Windows
             {
                 // Remaining balance for the whole account, in bytes.
                 long residualspace = StaticView.VmBasicInfo.Balance.Maxspace - StaticView.VmBasicInfo.Balance.FileSpaceUsed;
-                long residualbytes = StaticView.VmBasicInfo.Balance.MaxdownloadBytes - StaticView.VmBasicInfo.Balance.UsedDownloadBtye;
+                long residualbytes = StaticView.VmBasicInfo.Balance.MaxdownloadBytes - StaticView.VmBasicInfo.Balance.UsedDownloadBytes;
                 if (UsersCount == 0)
                 {
                     // A zero count is treated as one user, so the divisions below never divide by

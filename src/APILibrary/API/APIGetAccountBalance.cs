@@ -43,7 +43,7 @@ namespace TALRORO.APILibrary.API
                         balance.FileSpaceUsed = StringUtil.StrToLong(this.mapResults["RETURN_FILESPACEUSED"], 0L);
                         balance.CashBalance = StringUtil.StrToDouble(this.mapResults["RETURN_CASHBALANCE"], 0.0);
                         balance.MaxdownloadBytes = StringUtil.StrToLong(this.mapResults["RETURN_MAXDOWNLOADBYTES"], 0L);
-                        balance.UsedDownloadBtye = StringUtil.StrToLong(this.mapResults["RETURN_USEDDOWNLOADBYTES"], 0L);
+                        balance.UsedDownloadBytes = StringUtil.StrToLong(this.mapResults["RETURN_USEDDOWNLOADBYTES"], 0L);
                         result.Result = true;
                         result.ObjValue = balance;
                     }

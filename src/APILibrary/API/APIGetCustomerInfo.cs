@@ -41,7 +41,7 @@ namespace TALRORO.APILibrary.API
                             customer.AddressLine1 = this.mapResults["RETURN_ADDRESSLINE1"];
                             customer.AddressLine2 = this.mapResults["RETURN_ADDRESSLINE2"];
                             customer.City = this.mapResults["RETURN_CITY"];
-                            customer.Stated = this.mapResults["RETURN_STATEID"];
+                            customer.StateID = this.mapResults["RETURN_STATEID"];
                             customer.Zip = this.mapResults["RETURN_ZIP"];
                             customer.CountryID = this.mapResults["RETURN_COUNTRYID"];
                             customer.HomePhoneNumber = this.mapResults["RETURN_HOMEPHONENUMBER"];

@@ -4,10 +4,10 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
 {
     public class AccountBalance : BindableBase
     {
-        private const string StrFotmatedMaxspace = "FotmatedMaxspace";
+        private const string StrFormatedMaxspace = "FormatedMaxspace";
         private const string StrFormatedFileSpaceUsed = "FormatedFileSpaceUsed";
         private const string StrFormatedMaxdownloadBytes = "FormatedMaxdownloadBytes";
-        private const string StrFormatedUsedDownloadBtye = "FormatedUsedDownloadBtye";
+        private const string StrFormatedUsedDownloadBytes = "FormatedUsedDownloadBytes";
         private const string StrFormatedCashBalance = "FormatedCashBalance";
 
         private long customerID;
@@ -17,7 +17,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
 
         private double cashBalance;
         private long frileSpaceUsed;
-        private long usedDownloadBtye;
+        private long usedDownloadBytes;
 
         public long CustomerID
         {
@@ -32,7 +32,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
             {
                 if (SetProperty(ref maxspace, value))
                 {
-                    NotifyPropertyChange(StrFotmatedMaxspace);
+                    NotifyPropertyChange(StrFormatedMaxspace);
                     
                 }
               
@@ -62,7 +62,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
             {
                 if (SetProperty(ref usedMaxdownloadBytes, value))
                 {
-                    NotifyPropertyChange(StrFormatedUsedDownloadBtye);
+                    NotifyPropertyChange(StrFormatedUsedDownloadBytes);
                     
                 }
               
@@ -99,14 +99,14 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
          
         }
 
-        public long UsedDownloadBtye
+        public long UsedDownloadBytes
         {
-            get { return usedDownloadBtye; }
+            get { return usedDownloadBytes; }
             set 
             {
-                if (SetProperty(ref usedDownloadBtye, value))
+                if (SetProperty(ref usedDownloadBytes, value))
                 {
-                    NotifyPropertyChange(StrFormatedUsedDownloadBtye);
+                    NotifyPropertyChange(StrFormatedUsedDownloadBytes);
                     
                 }
               
@@ -114,7 +114,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
          
         }
 
-        public string FotmatedMaxspace
+        public string FormatedMaxspace
         {
             get 
             {
@@ -138,11 +138,11 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
             }
         }
 
-        public string FormatedUsedDownloadBtye
+        public string FormatedUsedDownloadBytes
         {
             get
             {
-                return StringUtil.FormatSize(this.UsedDownloadBtye);
+                return StringUtil.FormatSize(this.UsedDownloadBytes);
             }
         }
 

@@ -9,9 +9,9 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
    public class Customers : BindableBase,TALRORO.Common.ICustomers
     {
        /// <summary>
-        /// CellPhoneNUmberView
+        /// CellPhoneNumberView
         /// </summary>
-        const string StrCellPhoneNUmberView = "CellPhoneNUmberView";
+        const string StrCellPhoneNumberView = "CellPhoneNumberView";
 
 
 
@@ -144,15 +144,15 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
         private string city;
 
 
-        public string Stated
+        public string StateID
         {
             set
             {
-                SetProperty<string>(ref this.stated, value);
+                SetProperty<string>(ref this.stateID, value);
             }
-            get { return this.stated; }
+            get { return this.stateID; }
         }
-        private string stated;
+        private string stateID;
 
 
         public string Zip
@@ -189,7 +189,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
 
 
 
-        public string CellPhoneNUmberView
+        public string CellPhoneNumberView
         {
             get
             {
@@ -209,7 +209,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
             {
                 if (SetProperty<string>(ref this.cellPhoneNumber, value))
                 {
-                    this.NotifyPropertyChange(StrCellPhoneNUmberView);
+                    this.NotifyPropertyChange(StrCellPhoneNumberView);
                 }
             }
             get

@@ -24,7 +24,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
         private const string strUserIcon = "UserIcon";
         private const string strUserType = "UserType";
         private const string strSubGroupID = "SubGroupID";
-        private const string strsubgrouPName = "SubGroupName";
+        private const string strSubGroupName = "SubGroupName";
 
         public static int SCRIPT = 0x0001;
         public static int ACCOUNTDISABLE = 0x0002;
@@ -56,7 +56,7 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
         private string guid; //GUID
         private string usertype;//UserType
         private string subgroupID;//SubGroupID
-        private string subgrouPName;//SubGroupName
+        private string subGroupName;//SubGroupName
         #region account setting in ad
         private bool accountDisabled; //AccountDisabled
         private bool passwordExpired; //PasswordExpired
@@ -179,11 +179,11 @@ namespace TALRORO.WindowsPhoneDataEntities.MOD
         {
             get
             {
-                return this.subgrouPName;
+                return this.subGroupName;
             }
             set
             {
-                SetProperty<string>(ref this.subgrouPName, value,strsubgrouPName);
+                SetProperty<string>(ref this.subGroupName, value,strSubGroupName);
             }
         }
 

@@ -14,7 +14,7 @@ namespace DataEntitiesForWPF.MOD
 
         private long groupOwnerID; //用户组信息
         private long totalDownloadBytes;//下载流量
-        private long usedDownloadbtyes;//已用下载流量
+        private long usedDownloadBytes;//已用下载流量
         private int totalUserLicense; //用户授权数量
         private int userCount; //已分配子帐户数量
 
@@ -62,11 +62,11 @@ namespace DataEntitiesForWPF.MOD
         {
             get
             {
-                return usedDownloadbtyes;
+                return usedDownloadBytes;
             }
             set
             {
-                if (SetProperty(ref usedDownloadbtyes, value))
+                if (SetProperty(ref usedDownloadBytes, value))
                 {
                     NotifyPropertyChange(strFormatedUsedDownloadBytes);
                 }
@@ -77,7 +77,7 @@ namespace DataEntitiesForWPF.MOD
         {
             get
             {
-                return StringUtil.FormatSize(usedDownloadbtyes);
+                return StringUtil.FormatSize(usedDownloadBytes);
             }
         }
 

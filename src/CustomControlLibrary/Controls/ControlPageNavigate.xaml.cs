@@ -384,7 +384,7 @@ namespace TALRORO.ControlLibrary.Controls
         /// <param name="e">
         /// The e.
         /// </param>
-        private void btnPrevious_Click_1(object sender, RoutedEventArgs e)
+        private void btnPrevious_Click(object sender, RoutedEventArgs e)
         {
             this.ChangeCurrentIndex(this._currentindex - 1);
         }
